@@ -1,0 +1,8 @@
+using UnityEngine;
+using PeldeLix.Tools.Extensions;
+
+/// <summary>
+/// A projectile type with no behaviour beyond MissileController.
+/// </summary>
+public class Proj04Controller : MissileController {
+}

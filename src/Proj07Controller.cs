@@ -1,0 +1,9 @@
+using UnityEngine;
+using PeldeLix.Tools.Extensions;
+using PeldeLix.Tools;
+
+/// <summary>
+/// A projectile type with no behaviour beyond MissileController.
+/// </summary>
+public class Proj07Controller : MissileController {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using PeldeLix.Tools.Particles;
+using PeldeLix.Tools.Extensions;
+
+/// <summary>
+/// A projectile type with no behaviour beyond MissileController.
+/// </summary>
+public class Proj10Controller : MissileController {
+}
