@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
-using DG.Tweening;
 using System;
 using PeldeLix.Tools.Extensions;
 using PeldeLix.Module.ShopLocal;

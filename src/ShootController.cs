@@ -1,5 +1,4 @@
 using UnityEngine;
-using FullSerializer;
 using UnityEngine.UI;
 using PeldeLix.Module.ShopLocal;
 using PeldeLix.Module.Cache;

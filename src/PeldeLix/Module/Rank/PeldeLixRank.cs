@@ -1,5 +1,4 @@
 using System;
-using Facebook.Unity;
 using PeldeLix.Libs.JSON;
 using PeldeLix.Module.Account;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Facebook.Unity;
 using PeldeLix.Tools.Extensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Facebook.Unity;
 using PeldeLix.API;
 using PeldeLix.API.NET;
 using PeldeLix.Module.Cache;

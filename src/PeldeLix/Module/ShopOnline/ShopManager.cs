@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Facebook.Unity;
 using RSG;
 using PeldeLix.Tools.Unity;
 using PeldeLix.Module.Cache;

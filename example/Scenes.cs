@@ -1,0 +1,29 @@
+// The scenes the host registers, by name and build index (Menu is 0), with the builders that make
+// the objects each scene holds.
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static partial class Scenes
+{
+    public const string Menu = "Menu";
+
+    public static void Register()
+    {
+        Engine.RegisterScene(Menu, 0, BuildMenu);
+    }
+
+    static void BuildMenu()
+    {
+        MainCamera();
+    }
+
+    /// <summary>The main camera, with the AudioSource that plays the music.</summary>
+    public static GameObject MainCamera()
+    {
+        var camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<AudioSource>();
+        return camera;
+    }
+}
