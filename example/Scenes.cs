@@ -6,16 +6,22 @@ using UnityEngine.StandIn;
 public static partial class Scenes
 {
     public const string Menu = "Menu";
+    public const int LevelCount = 3;
+
+    public static string LevelScene(int number) => "Level" + number;
 
     public static void Register()
     {
         Engine.RegisterScene(Menu, 0, BuildMenu);
+        RegisterLevels();
+        RegisterArenas();
     }
 
-    static void BuildMenu()
-    {
-        MainCamera();
-    }
+    /// <summary>Level scenes (LevelScenes.cs).</summary>
+    static partial void RegisterLevels();
+
+    /// <summary>Arena scenes (ArenaScenes.cs).</summary>
+    static partial void RegisterArenas();
 
     /// <summary>The main camera, with the AudioSource that plays the music.</summary>
     public static GameObject MainCamera()
