@@ -18,12 +18,13 @@ public static class Host
 
     public static bool Quitted { get; private set; }
 
-    /// <summary>Registers the scenes and asks for Menu, which loads with the first frame.</summary>
+    /// <summary>Registers the scenes and runs the first frame, which loads Menu.</summary>
     public static void Start()
     {
         Quitted = false;
         Scenes.Register();
         SceneManager.LoadScene(Scenes.Menu);
+        Engine.Step();
     }
 
     public static string Execute(string line)

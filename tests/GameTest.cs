@@ -26,11 +26,10 @@ public abstract class GameTest : IDisposable
         Engine.Out = null;
     }
 
-    /// <summary>Starts the program as the README's start command does, and runs its first frame.</summary>
+    /// <summary>Starts the program as the README's start command does.</summary>
     protected static void StartGame()
     {
         Host.Start();
-        Engine.Step();
     }
 
     public void Dispose()
