@@ -133,6 +133,9 @@ public static class Host
             else if (image != null)
                 sb.Append("  [image] " + g.name + (image.sprite != null ? " " + image.sprite.name : "") + (image.fillAmount < 1 ? " " + Math.Round(image.fillAmount * 100) + "%" : "") + "\n");
         }
+        // In a level: where the copter, the enemies, the pickups and the finish are.
+        foreach (var g in Engine.Objects.Where(g => g.activeInHierarchy && new[] { "Player", "Enemy", "Collectible", "LevelFinish" }.Contains(g.tag)))
+            sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} at ({1:0.0}, {2:0.0})\n", g.name, g.transform.position.x, g.transform.position.y));
         return sb.ToString();
     }
 }

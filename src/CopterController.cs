@@ -97,7 +97,7 @@ public class CopterController : MonoBehaviour
         // stick keeps the last facing.
         if(stickDirection.x != 0 && transform.localScale.x <0 != (stickDirection.x < 0))
         {
-            transform.SetScaleX(stickDirection.x <0 ? 1 : -1);
+            transform.SetScaleX(stickDirection.x <0 ? -1 : 1);
         }
 
         feedbackTarget.transform.position = new Vector2(transform.position.x + targetCopter.x, transform.position.y + targetCopter.y);

@@ -99,7 +99,7 @@ public class CopterLifeController : MonoBehaviour
 			.AddMethod(() =>
 			{
 				GameManager.Instance.arenaState.wonRound = true;
-				GameManager.Instance.status = GameManager.Instance.levelManager.currentLevel.level.isArena ? GameStatus.EndArena :  GameStatus.EndLevel;
+				GameManager.Instance.status = GameManager.Instance.levelManager.currentLevel.level.isArena ? GameStatus.EndArena :  GameStatus.EndGame;
 				GameManager.Instance.LoadYourAsyncScene( GameManager.Instance.menuScene );
 			} )
 			.Run();

@@ -1,0 +1,259 @@
+// The level scenes "Level1".."Level3" (build indexes 1 to 3) and the enemy and pickup prefabs. The
+// camera sees the whole level: the copter spawns on the left (Spawn) and flies right, past UFOs,
+// pickups, a building, a wind zone and over water, to the LevelFinish gate on the right.
+using System.Collections.Generic;
+using Com.LuisPedroFonseca.ProCamera2D;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    /// <summary>Per level: the enemies (the last of level 3 is the boss) and the pickups.</summary>
+    static readonly Vector2[][] levelEnemies =
+    {
+        new[] { new Vector2(-6, 1), new Vector2(-6, 4.5f), new Vector2(8, -2) },
+        new[] { new Vector2(-6, 1), new Vector2(0, 5), new Vector2(6, -2), new Vector2(11, 3) },
+        new[] { new Vector2(-6, 1), new Vector2(-6, 4.5f), new Vector2(6, -2), new Vector2(12, 2) },
+    };
+    static readonly Vector2[][] levelPickups =
+    {
+        new[] { new Vector2(-10, 1), new Vector2(0, 1), new Vector2(10, 1) },
+        new[] { new Vector2(-10, 1), new Vector2(-2, -1), new Vector2(3, 4), new Vector2(10, 1) },
+        new[] { new Vector2(-10, 1), new Vector2(-3, 3), new Vector2(0, 1), new Vector2(5, -3), new Vector2(10, 1) },
+    };
+
+    static partial void RegisterLevels()
+    {
+        for (int i = 1; i <= LevelCount; i++)
+        {
+            int number = i;
+            Engine.RegisterScene(LevelScene(number), number, () => BuildLevel(number));
+        }
+    }
+
+    static void BuildLevel(int number)
+    {
+        var camera = MainCamera();
+        camera.GetComponent<Camera>().orthographicSize = 10;
+        camera.AddComponent<ProCamera2DShake>();
+
+        LevelObject("Spawn", new Vector2(-14, 1), Vector2.zero);
+        LevelObject("Building", new Vector2(-2, -6), new Vector2(3, 6), "Building");
+        LevelObject("WindZone", new Vector2(5, 0), new Vector2(3, 20), "WindZone", true);
+        LevelObject("Water", new Vector2(0, -9), new Vector2(36, 2), "Water", true);
+        LevelObject("LevelFinish", new Vector2(16, 0), new Vector2(2, 20), "LevelFinish", true);
+        new GameObject("EnemiesPaths");
+        LevelObject("UFOPath", new Vector2(0, 5), Vector2.zero, "EnemyPath");
+
+        var enemies = new GameObject("Enemies").transform;
+        Vector2[] places = levelEnemies[number - 1];
+        for (int i = 0; i < places.Length; i++)
+        {
+            bool boss = number == 3 && i == places.Length - 1;
+            var enemy = Object.Instantiate(boss ? Assets.Boss : Assets.UFO, places[i], Quaternion.identity, enemies);
+            enemy.name = boss ? "Boss" : "UFO" + (i + 1);
+        }
+        var pickups = new GameObject("Collectibles").transform;
+        places = levelPickups[number - 1];
+        for (int i = 0; i < places.Length; i++)
+            Object.Instantiate(Assets.Pickup, places[i], Quaternion.identity, pickups).name = "Diamond" + (i + 1);
+
+        foreach (var name in new[] { "WaterInAudioSource", "WaterOutAudioSource", "MissileFireAudioSource", "MissileExplosionsAudioSource", "BuildingsExplosionsAudioSource" })
+            LevelAudio(name, null);
+
+        BuildInGameUI(number);
+    }
+
+    static void BuildInGameUI(int number)
+    {
+        var ui = new GameObject("InGameUI").AddComponent<InGameUIManager>();
+        var root = ui.transform;
+        ui.standardUI = LevelUi<RectTransform>("StandardUI", root).gameObject;
+        var hud = ui.standardUI.transform;
+        ui.heartFull = Assets.Sprite("HeartFull");
+        ui.heartLost = Assets.Sprite("HeartLost");
+        ui.hearts = new List<Image>();
+        for (int i = 1; i <= 5; i++)
+            ui.hearts.Add(LevelUi<Image>("Heart" + i, hud));
+        ui.enemiesCountText = LevelText("EnemiesKilled", hud, "0");
+        ui.enemiesTotalText = LevelText("EnemiesTotal", hud, "0");
+        ui.collectiblesCountText = LevelText("PickupsCollected", hud, "0");
+        ui.collectiblesTotalText = LevelText("PickupsTotal", hud, "0");
+        ui.pauseButton = LevelButton("PauseButton", hud, ui.Pause);
+        ui.joystick = LevelUi<Image>("Joystick", root).gameObject;
+        ui.fireButton = LevelUi<Image>("FireButton", root).gameObject;
+        ui.tutoArrows = LevelUi<Image>("TutoArrows", root, false).gameObject;
+
+        ui.arenaUI = LevelUi<RectTransform>("ArenaUI", root).gameObject;
+        var arena = ui.arenaUI.transform;
+        ui.heartsArena = new List<Image>();
+        for (int i = 1; i <= 5; i++)
+            ui.heartsArena.Add(LevelUi<Image>("ArenaHeart" + i, arena));
+        ui.timeTextArena = LevelText("ArenaTime", arena, "");
+        ui.diamondsTextArena = LevelText("ArenaDiamonds", arena, "0");
+        ui.endTimeTextArena = LevelText("ArenaEndTime", arena, "");
+        ui.startRoundTextArena = LevelText("RoundText", root, "");
+        ui.startRoundTextArena.gameObject.SetActive(false);
+
+        ui.copterHitFeedbackRed = LevelUi<Image>("HitFlashRed", root, false).gameObject;
+        ui.copterHitFeedbackWhite = LevelUi<Image>("HitFlashWhite", root, false).gameObject;
+        ui.hitColor = Color.red;
+
+        // The pause panel slides in and out with the pause animator's clips.
+        var pause = new GameObject("Pause", typeof(Animator), typeof(PauseClips));
+        pause.transform.SetParent(root);
+        ui.pauseAnimator = pause.GetComponent<Animator>();
+        ui.pauseAnimator.AddEvent("Pause", "PanelIn", 0);
+        ui.pauseAnimator.AddEvent("Unpause", "PanelOut", 0);
+        ui.swooshPlayer = LevelAudio("PauseSwoosh", pause.transform);
+        ui.swooshIn = Assets.Clip("SwooshIn", 0.3f);
+        ui.swooshOut = Assets.Clip("SwooshOut", 0.3f);
+        var panel = LevelUi<Image>("PausePanel", pause.transform, false).transform;
+        pause.GetComponent<PauseClips>().panel = panel.gameObject;
+        ui.CurrentLevelText = LevelText("PauseLevelText", panel, number.ToString());
+        LevelButton("ResumeButton", panel, ui.Unpause);
+        ui.replayButton = LevelButton("PauseReplayButton", panel, ui.RestartLevel);
+        ui.homeButton = LevelButton("PauseHomeButton", panel, ui.GoHome);
+        LevelButton("PauseMusicButton", panel, ui.MusicClick);
+        ui.pauseMusicButtonImg = LevelUi<Image>("MusicIcon", panel);
+        LevelButton("PauseFXButton", panel, ui.FXClick);
+        ui.pauseFXButtonImg = LevelUi<Image>("FXIcon", panel);
+        ui.MusicOnSprite = Assets.Sprite("MusicOn");
+        ui.MusicOffSprite = Assets.Sprite("MusicOff");
+        ui.FXOnSprite = Assets.Sprite("FXOn");
+        ui.FXOffSprite = Assets.Sprite("FXOff");
+
+        ui.LostCanvas = LevelUi<Image>("LostCanvas", root, false).gameObject;
+        var lost = ui.LostCanvas.transform;
+        LevelText("LostTitle", lost, "You lost");
+        LevelButton("LostHomeButton", lost, ui.GoHome);
+        LevelButton("LostRestartButton", lost, ui.RestartLevel);
+
+        ui.LoadingCanvas = LevelUi<RawImage>("LoadingCanvas", root);
+        ui.LoadingAlien = LevelUi<Image>("LoadingAlien", ui.LoadingCanvas.transform);
+        ui.LoadingText = LevelText("LoadingText", ui.LoadingCanvas.transform, "Loading...");
+        ui.fadeDelay = 0.2f;
+        ui.fadeDuration = 0.5f;
+    }
+
+    /// <summary>A placeholder world object: a sprite with a box collider the size of its scale, tagged.</summary>
+    static GameObject LevelObject(string name, Vector2 position, Vector2 size, string tag = "Untagged", bool trigger = false)
+    {
+        var g = new GameObject(name);
+        g.tag = tag;
+        g.transform.position = position;
+        if (size != Vector2.zero)
+        {
+            g.transform.localScale = new Vector3(size.x, size.y, 1);
+            g.AddComponent<SpriteRenderer>().sprite = Assets.Sprite(name);
+            g.AddComponent<BoxCollider2D>().isTrigger = trigger;
+        }
+        return g;
+    }
+
+    static AudioSourcePlayer LevelAudio(string name, Transform parent)
+    {
+        var g = new GameObject(name, typeof(AudioSource), typeof(AudioSourcePlayer));
+        g.transform.SetParent(parent);
+        g.GetComponent<AudioSource>().clip = Assets.Clip(name, 0.5f);
+        return g.GetComponent<AudioSourcePlayer>();
+    }
+
+    static T LevelUi<T>(string name, Transform parent, bool active = true) where T : Component
+    {
+        var g = new GameObject(name, typeof(RectTransform), typeof(T));
+        g.transform.SetParent(parent);
+        g.SetActive(active);
+        return g.GetComponent<T>();
+    }
+
+    static TextMeshProUGUI LevelText(string name, Transform parent, string text)
+    {
+        var t = LevelUi<TextMeshProUGUI>(name, parent);
+        t.text = text;
+        return t;
+    }
+
+    static Button LevelButton(string name, Transform parent, UnityAction onClick)
+    {
+        var b = LevelUi<Button>(name, parent);
+        b.onClick.AddListener(onClick);
+        return b;
+    }
+}
+
+public static partial class Assets
+{
+    static GameObject ufo, boss, pickup;
+
+    /// <summary>A UFO: EnemyLife, a gun aimed at the copter, UFOAnimationController and an AfraidDetector child.</summary>
+    public static GameObject UFO => ufo ?? (ufo = Enemy("UFO", 20, EnemyWeapon("UFOGun", 1.5f)));
+
+    /// <summary>The boss: a big UFO firing bursts, with an ambient sound that resumes once the copter leaves the wind.</summary>
+    public static GameObject Boss
+    {
+        get
+        {
+            if (boss == null)
+            {
+                boss = Enemy("Boss", 60, EnemyWeapon("BossGun", 2, true));
+                boss.transform.localScale = new Vector3(2, 2, 1);
+                var ambient = Engine.NewPrefab("BossAmbient", boss.transform, typeof(AudioSource), typeof(AudioSourcePlayer));
+                ambient.GetComponent<AudioSource>().clip = Clip("BossAmbient", 4);
+                ambient.GetComponent<AudioSource>().loop = true;
+                boss.AddComponent<BossAnimationController>().ambientAudioPlayer = ambient.GetComponent<AudioSourcePlayer>();
+            }
+            return boss;
+        }
+    }
+
+    /// <summary>A diamond: a trigger the copter collects.</summary>
+    public static GameObject Pickup
+    {
+        get
+        {
+            if (pickup == null)
+            {
+                pickup = Engine.NewPrefab("Diamond", null, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(global::Pickup));
+                pickup.tag = "Collectible";
+                pickup.transform.localScale = new Vector3(0.6f, 0.6f, 1);
+                pickup.GetComponent<SpriteRenderer>().sprite = Sprite("Diamond");
+                pickup.GetComponent<BoxCollider2D>().isTrigger = true;
+            }
+            return pickup;
+        }
+    }
+
+    static GameObject Enemy(string name, float life, FireType gun)
+    {
+        var enemy = Engine.NewPrefab(name, null, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator), typeof(UFOAnimationController), typeof(EnemyLife), typeof(EnemyGun));
+        enemy.tag = "Enemy";
+        enemy.layer = EnemyLayer;
+        enemy.GetComponent<SpriteRenderer>().sprite = Sprite(name);
+        enemy.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1);
+        enemy.GetComponent<UFOAnimationController>().animator = enemy.GetComponent<Animator>();
+        enemy.GetComponent<EnemyLife>().life = life;
+        enemy.GetComponent<EnemyLife>().explosionPrefab = Explosion;
+        enemy.GetComponent<EnemyGun>().fire = gun;
+        var detector = Engine.NewPrefab("AfraidDetector", enemy.transform, typeof(BoxCollider2D), typeof(AfraidDetector));
+        detector.GetComponent<BoxCollider2D>().isTrigger = true;
+        detector.GetComponent<BoxCollider2D>().size = new Vector2(5, 8);
+        return enemy;
+    }
+}
+
+/// <summary>
+/// Stands in for the pause panel's animation clips: the "Pause" clip brings the panel on screen,
+/// "Unpause" takes it off.
+/// </summary>
+public class PauseClips : MonoBehaviour
+{
+    public GameObject panel;
+
+    void PanelIn() { panel.SetActive(true); }
+
+    void PanelOut() { panel.SetActive(false); }
+}
