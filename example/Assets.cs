@@ -1,5 +1,8 @@
-// The assets a Unity project would hold: blank sprites, silent clips and the Level assets.
+// The assets a Unity project would hold: blank sprites, silent clips, the Level assets and the
+// shop's copters.
+using System;
 using System.Collections.Generic;
+using PeldeLix.Module.ShopLocal;
 using UnityEngine;
 
 public static partial class Assets
@@ -66,5 +69,55 @@ public static partial class Assets
         var field = new SceneField();
         typeof(SceneField).GetField("sceneName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(field, name);
         return field;
+    }
+
+    static List<ShopItem> shopCopters;
+
+    /// <summary>
+    /// The shop's copters, in shop order: each way to unlock one, and a pack of the Premium one.
+    /// </summary>
+    public static List<ShopItem> ShopCopters
+    {
+        get
+        {
+            if (shopCopters == null)
+                shopCopters = new List<ShopItem> {
+                    ShopCopter("Classic", UnlockType.Default, c => c.defaultItem = true),
+                    ShopCopter("Ninja", UnlockType.Rewarded, c => c.rewardedCount = 3),
+                    ShopCopter("Shark", UnlockType.Rewarded, c => c.rewardedCount = 2),
+                    ShopCopter("Robo", UnlockType.Achievement, c => c.achievement = Achievement(AchievementType.Once, "Level2", 1)),
+                    ShopCopter("Ghost", UnlockType.Achievement, c => c.achievement = Achievement(AchievementType.Once, "Level3", 1)),
+                    ShopCopter("Tank", UnlockType.Achievement, c => c.achievement = Achievement(AchievementType.Cumulative, "KilledEnemies", 50)),
+                    ShopCopter("Bird", UnlockType.URL, c => c.URL = "https://example.com/follow"),
+                    ShopCopter("Gold", UnlockType.Premium, c => c.premiumBundleId = "goldpack"),
+                    ShopCopter("GoldPack", UnlockType.PremiumPack, c => c.premiumBundleId = "goldpack"),
+                };
+            return shopCopters;
+        }
+    }
+
+    static ShopItem ShopCopter(string name, UnlockType unlockType, Action<ShopCopter> setup)
+    {
+        var copter = ScriptableObject.CreateInstance<ShopCopter>();
+        copter.name = name;
+        copter.unlockType = unlockType;
+        copter.itemImages = new List<Sprite> { Sprite(name), Sprite(name + "Weapon") };
+        if (unlockType != UnlockType.PremiumPack)
+            copter.prefab = Copter(name);
+        setup(copter);
+        return copter;
+    }
+
+    /// <summary>An achievement: a one-time key, or a stat (category) to reach.</summary>
+    static Achievement Achievement(AchievementType type, string keyOrCategory, int amount)
+    {
+        var achievement = ScriptableObject.CreateInstance<Achievement>();
+        achievement.type = type;
+        achievement.amount = amount;
+        if (type == AchievementType.Once)
+            achievement.oneTimeAchievementKey = keyOrCategory;
+        else
+            achievement.category = keyOrCategory;
+        return achievement;
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using RSG;
 using UnityEngine;
+using PeldeLix.Module.AdsCenter;
 
 /// <summary>
 /// The game's side of ads and the no-ads purchase.
@@ -12,6 +13,12 @@ public class AdsManager : MonoBehaviour
 
     public bool hasNoAds;
 
+    void Awake()
+    {
+        if (!AdsCenter.IsInitialized)
+            AdsCenter.Init();
+    }
+
     public IPromise<bool> RestorePurchases()
     {
         throw new NotImplementedException();
@@ -19,7 +26,7 @@ public class AdsManager : MonoBehaviour
 
     public IPromise<bool> StartRewarded()
     {
-        throw new NotImplementedException();
+        return AdsCenter.Instance.DisplayRewarded();
     }
 
     public IPromise<bool> ShowEndGameDisplay()

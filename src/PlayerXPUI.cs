@@ -165,7 +165,7 @@ public class PlayerXPUI : MonoBehaviour {
                     audioSource.Stop();
                     levelText.text = (level + 1).ToString();
                     nextLevelText.text = (level + 2).ToString();
-                    requiredExpText.text = PlayerXPManager.Instance.getXpForLevel(level).ToString();
+                    requiredExpText.text = PlayerXPManager.Instance.getXpForLevel(level + 1).ToString();
                     Sequence.Create().AddDelay(animationDuration * 2.2f).AddMethod(() => {
                         subAnimateLevelUp(level + 1, targetLevel, targetExp, 0, animationDuration, didLevelUpAction);
                     }).Run();

@@ -31,7 +31,9 @@ namespace UnityEngine.UI.Extensions
 
         public void GoToScreen(int screenIndex)
         {
-            _currentPage = Mathf.Clamp(screenIndex, 0, Mathf.Max(0, ChildObjects.Length - 1));
+            int page = Mathf.Clamp(screenIndex, 0, Mathf.Max(0, ChildObjects.Length - 1));
+            if (page == _currentPage) return;
+            _currentPage = page;
             OnSelectionPageChangedEvent.Invoke();
         }
 

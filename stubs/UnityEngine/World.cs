@@ -424,12 +424,20 @@ namespace UnityEngine
             ProcessDestroys();
         }
 
+        /// <summary>Destroyed before its first frame (in Awake, say): Unity never starts it.</summary>
+        static bool PendingDestroy(MonoBehaviour mb)
+        {
+            if (toDestroy.Contains(mb)) return true;
+            for (var t = mb.go.transform; t != null; t = t.parentT) if (toDestroy.Contains(t.go)) return true;
+            return false;
+        }
+
         static bool Runs(MonoBehaviour mb) => mb.started && !mb.destroyed && mb.enabledFlag && mb.go.activeInHierarchy;
 
         static void RunStarts()
         {
             foreach (var mb in Behaviours())
-                if (!mb.started && mb.awoken && !mb.destroyed && mb.enabledFlag && mb.go.activeInHierarchy)
+                if (!mb.started && mb.awoken && !mb.destroyed && mb.enabledFlag && mb.go.activeInHierarchy && !PendingDestroy(mb))
                 {
                     mb.started = true;
                     Call(mb, "Start");

@@ -1,5 +1,5 @@
-using System;
 using RSG;
+using UnityEngine.Advertisements;
 
 namespace PeldeLix.Module.AdsCenter
 {
@@ -8,20 +8,28 @@ namespace PeldeLix.Module.AdsCenter
 	/// </summary>
 	public class AdsCenter
 	{
+		private const string rewardedPlacement = "rewardedVideo";
+
 		public static string rewardedVideoFetchedNotification = "RewardedVideoFetchedNotification";
 		public static AdsCenter Instance { get; private set; }
 		public static bool IsInitialized { get; private set; }
 
-		public bool IsRewardedReady { get { throw new NotImplementedException(); } }
+		public bool IsRewardedReady { get { return Advertisement.IsReady(rewardedPlacement); } }
 
 		public static void Init(float apkwatchCheckInterval = 0f, float displayNotYetAvailableDelay = 0f)
 		{
-			throw new NotImplementedException();
+			Instance = new AdsCenter();
+			IsInitialized = true;
 		}
 
+		/// <summary>
+		/// Resolves true when the video was watched to the end, false when it was skipped or failed.
+		/// </summary>
 		public IPromise<bool> DisplayRewarded()
 		{
-			throw new NotImplementedException();
+			var promise = new Promise<bool>();
+			Advertisement.Show(rewardedPlacement, new ShowOptions { resultCallback = result => promise.Resolve(result == ShowResult.Finished) });
+			return promise;
 		}
 	}
 }

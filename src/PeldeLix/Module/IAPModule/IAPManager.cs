@@ -12,7 +12,9 @@ namespace PeldeLix.Module.IAPModule
 	public class IAPManager
 	{
 		public static string ProductPurchasedNotification = "ProductPurchasedNotification";
-		public static IAPManager Instance { get; private set; }
+		private static IAPManager instance;
+
+		public static IAPManager Instance { get { return instance ?? (instance = new IAPManager()); } }
 
 		public static IPromise<bool> Init(List<IAPProduct> products)
 		{
@@ -24,9 +26,12 @@ namespace PeldeLix.Module.IAPModule
 			throw new NotImplementedException();
 		}
 
+		/// <summary>
+		/// The store answers unpaid: the purchase fails.
+		/// </summary>
 		public IPromise<PurchaseProcessingResult> BuyProductID(string productId)
 		{
-			throw new NotImplementedException();
+			return Promise<PurchaseProcessingResult>.Rejected(new Exception("The purchase of " + productId + " failed."));
 		}
 
 		public IPromise<bool> RestorePurchases()

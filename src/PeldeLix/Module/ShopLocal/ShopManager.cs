@@ -1,13 +1,15 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
+using PeldeLix.Module.Cache;
 
 namespace PeldeLix.Module.ShopLocal
 {
 	/// <summary>
-	/// The shop: its items, their tiles, the selected item and the unlocked count.
+	/// The shop: its items, their tiles on the shop's scroll view, the selected item (saved by
+	/// name), the unlocked count and the unlocks still to be seen.
 	/// </summary>
 	public class ShopManager : MonoBehaviour
 	{
@@ -19,48 +21,105 @@ namespace PeldeLix.Module.ShopLocal
 
 		public List<ShopItem> shopItems;
 		public List<InAppPurchase> inAppPurchases;
-		public ShopItem playersItem { get; set; }
 		public int nbUnlocked { get; set; }
-		public int newItemsToSee { get; set; }
 		public HorizontalScrollSnap scrollView { get; private set; }
-		public IEnumerable<ShopItemUI> shopItemsUI { get { throw new NotImplementedException(); } }
 
-		protected void Start()
-		{
-			throw new NotImplementedException();
+		private ShopItem selectedItem;
+		private int newItems;
+		private Text unlockedText;
+
+		public ShopItem playersItem {
+			get { return selectedItem; }
+			set {
+				selectedItem = value;
+				UpdateSelectedItemUI(value);
+			}
 		}
 
-		public void SetScrollView(HorizontalScrollSnap scrollView)
-		{
-			throw new NotImplementedException();
+		public int newItemsToSee {
+			get { return newItems; }
+			set {
+				newItems = value;
+				UpdateShopNewItemFeedback(value > 0);
+			}
 		}
 
-		public void SetSkinsUnlockedText(Text text)
-		{
-			throw new NotImplementedException();
+		/// <summary>
+		/// The tiles on the current scroll view; none while the menu is not loaded.
+		/// </summary>
+		public IEnumerable<ShopItemUI> shopItemsUI {
+			get { return scrollView != null ? scrollView.GetComponentsInChildren<ShopItemUI>(true) : new ShopItemUI[0]; }
 		}
 
-		public void updateAllAchievements()
-		{
-			throw new NotImplementedException();
+		/// <summary>
+		/// A copy that comes with a reloaded menu leaves the first shop in place.
+		/// </summary>
+		void Awake() {
+			if (Instance == null)
+				Instance = this;
 		}
 
-		public void updateUnlockedBar()
-		{
-			throw new NotImplementedException();
+		/// <summary>
+		/// Syncs the items with their saved state, counts the unlocked ones and the unlocks not yet
+		/// seen, and selects the saved item, or the default one.
+		/// </summary>
+		protected void Start() {
+			foreach (var item in shopItems)
+				item.Init();
+			nbUnlocked = shopItems.Count(i => i.unlockType != UnlockType.PremiumPack && i.isUnlocked());
+			newItemsToSee = shopItems.Count(i => i.ShouldAnimateUnlock());
+			string saved = DataCache.GetString(selectedKey);
+			playersItem = shopItems.Find(i => i.name == saved && i.isUnlocked()) ?? shopItems.Find(i => i.defaultItem);
+			UpdateShopUI();
 		}
 
-		public void UpdateShopUI()
-		{
-			throw new NotImplementedException();
+		/// <summary>
+		/// Takes the menu's scroll view: it opens on the saved page, and tiles whose unlock is still
+		/// to be seen are marked and wait to be shown.
+		/// </summary>
+		public void SetScrollView(HorizontalScrollSnap scrollView) {
+			this.scrollView = scrollView;
+			scrollView.StartingScreen = DataCache.GetInt(scrollviewStartingPageIndex, 0);
+			foreach (var item in shopItems) {
+				var ui = item.getUI();
+				if (ui != null && !ui.markedToPlayUnlock && item.ShouldAnimateUnlock()) {
+					ui.markedToPlayUnlock = true;
+					GameManager.Instance.StartCoroutine(item.WaitToPlayUnlock());
+				}
+			}
+			UpdateShopUI();
 		}
 
-		public virtual void UpdateSelectedItemUI(ShopItem item)
-		{
+		public void SetSkinsUnlockedText(Text text) {
+			unlockedText = text;
+			updateUnlockedBar();
 		}
 
-		public virtual void UpdateShopNewItemFeedback(bool active)
-		{
+		public void updateAllAchievements() {
+			foreach (var item in shopItems) {
+				if (item.unlockType == UnlockType.Achievement)
+					item.achievement.checkUnlock();
+			}
+		}
+
+		/// <summary>
+		/// Shows "N / M": the unlocked items of all that can be selected (packs are not counted).
+		/// </summary>
+		public void updateUnlockedBar() {
+			if (unlockedText != null)
+				unlockedText.text = nbUnlocked + " / " + shopItems.Count(i => i.unlockType != UnlockType.PremiumPack);
+		}
+
+		public void UpdateShopUI() {
+			foreach (var item in shopItems)
+				item.UpdateUI();
+			updateUnlockedBar();
+		}
+
+		public virtual void UpdateSelectedItemUI(ShopItem item) {
+		}
+
+		public virtual void UpdateShopNewItemFeedback(bool active) {
 		}
 	}
 }

@@ -1,18 +1,30 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI.Extensions;
 
 namespace PeldeLix.Tools.Utils
 {
 	public static class ShopTools
 	{
-		public static void openURL(string url)
-		{
-			throw new NotImplementedException();
+		public static void openURL(string url) {
+			Application.OpenURL(url);
 		}
 
-		public static bool IsFullyVisible(RectTransform rectTransform)
-		{
-			throw new NotImplementedException();
+		/// <summary>
+		/// Shown on screen: active, and on the page its scroll views show.
+		/// </summary>
+		public static bool IsFullyVisible(RectTransform rectTransform) {
+			if (!rectTransform.gameObject.activeInHierarchy)
+				return false;
+			for (Transform t = rectTransform; t.parent != null; t = t.parent) {
+				var scrollView = t.parent.GetComponent<HorizontalScrollSnap>();
+				if (scrollView == null)
+					continue;
+				int page = Array.IndexOf(scrollView.ChildObjects, t.gameObject);
+				if (page >= 0 && page != scrollView._currentPage)
+					return false;
+			}
+			return true;
 		}
 	}
 }
