@@ -30,7 +30,7 @@ namespace PeldeLix.Module.Language
 			translates = new Dictionary<string, WordTranslation>();
 			// The remote source is tried first; the bundled file is read only when that request
 			// fails or is rejected.
-			LoadBack().Catch((err) =>
+			LoadBack(route).Catch((err) =>
 			{
 				LoadLocalFile(path);
 			});

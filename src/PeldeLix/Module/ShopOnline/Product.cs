@@ -1,4 +1,3 @@
-using System;
 using PeldeLix.Libs.JSON;
 
 namespace PeldeLix.Module.ShopOnline
@@ -8,22 +7,32 @@ namespace PeldeLix.Module.ShopOnline
 	/// </summary>
 	public class Product : JSONBasedClass
 	{
+		private JSONObject json;
+		private ShopAsset asset;
+
 		public string CategoryId { get; private set; }
 		public string ProductId { get; private set; }
 
 		public void Init(JSONObject json)
 		{
-			throw new NotImplementedException();
+			this.json = json;
+			CategoryId = json["category_id"];
+			ProductId = json["product_id"];
 		}
 
 		public JSONObject ToJSON()
 		{
-			throw new NotImplementedException();
+			return json;
 		}
 
+		/// <summary>
+		/// The asset of the bundle the product names, loaded from the server on the first call.
+		/// </summary>
 		public T GetAsset<T>()
 		{
-			throw new NotImplementedException();
+			if (asset == null)
+				asset = new ShopAsset(json["bundle"]);
+			return (T)(object)asset;
 		}
 	}
 }
