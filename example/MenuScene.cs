@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PeldeLix.Module.ShopLocal;
+using PeldeLix.Modules.Local.LocalNotifications;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -130,6 +131,9 @@ public static partial class Scenes
             new DynamicShortcut { type = "StartNextLevel", title = "Play" },
             new DynamicShortcut { type = "StartNextLevelHardcore", title = "Play hardcore" }
         };
+        var notifications = g.AddComponent<LocalNotificationHandler>();
+        notifications.notifTitle = "Monster Copter";
+        notifications.notifs = new List<Notif> { new Notif(1, LOCALNOTIFICATION_UNIT.Days, "Your copters are waiting. Come back and fly!") };
 
         var sound = game.soundManager;
         var mixer = new AudioMixer();

@@ -104,6 +104,8 @@ public class LevelManager : MonoBehaviour{
 	/// returns the last. Level 3 locked returns levels[1]. Needs at least one level.
 	/// </summary>
 	public Level getLastUnlockedLevel(bool hardcore = false){
+		// Loading a level builds its hardcore twin, which the menu may not have built yet.
+		if(hardcore) levels.ForEach(level => level.Load());
 		for (int i = 1; i < levels.Count; i++)
 		{
 			Level l = levels[i];

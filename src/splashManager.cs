@@ -24,7 +24,7 @@ public class SplashManager : MonoBehaviour {
 			Destroy(gameObject);
 			return;
 		}
-        GoToMainMenu();
+        StartCoroutine(waitForCloudToBeInitialized());
     }
 
     IEnumerator waitForCloudToBeInitialized()

@@ -16,7 +16,7 @@ public abstract class MenuTest : GameTest
     protected static void Launch()
     {
         StartGame();
-        Engine.Run(2);
+        Engine.Run(3);
     }
 
     /// <summary>Runs host commands; returns what they printed, then the screen.</summary>
@@ -39,7 +39,7 @@ public class MenuTests : MenuTest
         StartGame();
         Engine.Step();
         var splash = Find<Image>("Splash");
-        Engine.Run(0.5f);
+        Engine.Run(2f);
         Assert.InRange(splash.color.a, 0.35f, 0.65f);
         Engine.Run(0.6f);
         Assert.Null(GameObject.Find("Splash"));

@@ -1,7 +1,8 @@
-// Stand-in for VoxelBusters Cross-Platform Native Plugins (game services and the cloud key-value
-// store), which no registry serves. The local player signs in; reported scores and achievement
-// progress are kept; showing a leaderboard or the achievements prints it. The cloud store is kept
-// on this machine, initialises at once and raises its events.
+// Stand-in for VoxelBusters Cross-Platform Native Plugins (game services, the cloud key-value
+// store and local notifications), which no registry serves. The local player signs in; reported
+// scores and achievement progress are kept; showing a leaderboard or the achievements prints it.
+// The cloud store is kept on this machine, is initialised from the app's launch and raises its
+// events. Scheduled local notifications are kept until cancelled.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,9 +19,11 @@ namespace VoxelBusters.NativePlugins
         static NPBinding _instance;
         static GameServices _gameServices;
         static CloudServices _cloudServices;
+        static NotificationService _notificationService;
         public static NPBinding Instance => _instance ?? (_instance = new NPBinding());
         public static GameServices GameServices => _gameServices ?? (_gameServices = new GameServices());
         public static CloudServices CloudServices => _cloudServices ?? (_cloudServices = new CloudServices());
+        public static NotificationService NotificationService => _notificationService ?? (_notificationService = new NotificationService());
     }
 
     public class Score { public long Value; }
@@ -103,15 +106,15 @@ namespace VoxelBusters.NativePlugins
         public static event Action<bool> KeyValueStoreDidInitialiseEvent;
         public static event Action<bool> KeyValueStoreDidSynchroniseEvent;
         public static event Action<eCloudDataStoreValueChangeReason, string[]> KeyValueStoreDidChangeExternallyEvent;
-        bool initialised;
         /// <summary>Stand-in: the values kept in the cloud.</summary>
         public Dictionary<string, string> store = new Dictionary<string, string>();
 
-        public bool IsInitialised() => initialised;
+        /// <summary>The plug-in initialises the store by itself when the app launches.</summary>
+        public bool IsInitialised() => true;
 
+        /// <summary>Starts using the store; it is ready at once and says so.</summary>
         public void Initialise()
         {
-            initialised = true;
             KeyValueStoreDidInitialiseEvent?.Invoke(true);
         }
 
@@ -126,6 +129,34 @@ namespace VoxelBusters.NativePlugins
             foreach (var kv in values) store[kv.Key] = kv.Value;
             KeyValueStoreDidChangeExternallyEvent?.Invoke(reason, values.Keys.ToArray());
         }
+    }
+
+    [Flags]
+    public enum NotificationType { None = 0, Badge = 1, Sound = 2, Alert = 4 }
+
+    public class CrossPlatformNotification
+    {
+        public string AlertBody;
+        public DateTime FireDate;
+        public iOSSpecificProperties iOSProperties;
+        public AndroidSpecificProperties AndroidProperties;
+
+        public class iOSSpecificProperties { public int BadgeCount; }
+        public class AndroidSpecificProperties { public string ContentTitle; }
+    }
+
+    public class NotificationService
+    {
+        /// <summary>Stand-in: the kinds of notification the player allowed (all that were asked).</summary>
+        public NotificationType allowedTypes;
+        /// <summary>Stand-in: the local notifications waiting to fire.</summary>
+        public List<CrossPlatformNotification> scheduled = new List<CrossPlatformNotification>();
+
+        public void RegisterNotificationTypes(NotificationType types) { allowedTypes = types; }
+
+        public void ScheduleLocalNotification(CrossPlatformNotification notification) { scheduled.Add(notification); }
+
+        public void CancelAllLocalNotifications() { scheduled.Clear(); }
     }
 }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using VoxelBusters.NativePlugins;
 
 namespace PeldeLix.Modules.Local.LocalNotifications
 {
@@ -55,6 +56,7 @@ namespace PeldeLix.Modules.Local.LocalNotifications
 		/// </summary>
 		public void askForNotifications()
 		{
+			NPBinding.NotificationService.RegisterNotificationTypes(NotificationType.Alert | NotificationType.Badge | NotificationType.Sound);
 		}
 
 		/// <summary>
@@ -82,6 +84,8 @@ namespace PeldeLix.Modules.Local.LocalNotifications
 		{
 			// Quit also schedules, in case no pause or focus-loss event arrives first.
 			sendLocalNotifications();
+			foreach (Action a in actions)
+				a();
 		}
 
 		/// <summary>
@@ -136,6 +140,19 @@ namespace PeldeLix.Modules.Local.LocalNotifications
 		/// </summary>
 		public void sendLocalNotifications()
 		{
+			// Those of an earlier call go first, so a repeated call schedules each notif once.
+			cancelAllLocalNotifications();
+			for (int i = 0; i < notifs.Count; i++)
+			{
+				CrossPlatformNotification notification = new CrossPlatformNotification();
+				notification.AlertBody = notifs[i].message;
+				notification.FireDate = getDate(i);
+				notification.iOSProperties = new CrossPlatformNotification.iOSSpecificProperties();
+				notification.iOSProperties.BadgeCount = addBadgeCount ? 1 : 0;
+				notification.AndroidProperties = new CrossPlatformNotification.AndroidSpecificProperties();
+				notification.AndroidProperties.ContentTitle = notifTitle;
+				NPBinding.NotificationService.ScheduleLocalNotification(notification);
+			}
 		}
 
 		/// <summary>
@@ -143,6 +160,7 @@ namespace PeldeLix.Modules.Local.LocalNotifications
 		/// </summary>
 		public void cancelAllLocalNotifications()
 		{
+			NPBinding.NotificationService.CancelAllLocalNotifications();
 		}
 
 		/// <summary>
