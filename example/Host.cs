@@ -1,12 +1,14 @@
 // The host's commands: what a player does with the device (touches, the joystick, the fire
 // button, time passing, leaving and coming back to the app) and what the screen shows.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
 using CnControls;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -18,10 +20,11 @@ public static class Host
 
     public static bool Quitted { get; private set; }
 
-    /// <summary>Registers the scenes and runs the first frame, which loads Menu.</summary>
+    /// <summary>Lists what the store sells, registers the scenes and runs the first frame, which loads Menu.</summary>
     public static void Start()
     {
         Quitted = false;
+        UnityPurchasing.storePrices = new Dictionary<string, string> { { "goldpack", "$2.99" }, { "noads", "$1.99" } };
         Scenes.Register();
         SceneManager.LoadScene(Scenes.Menu);
         Engine.Step();

@@ -45,7 +45,6 @@ public static partial class Scenes
         var rewarded = MenuRewardedPopup(canvas);
         menus.animationController = gift;
         menus.rewardedPopupController = rewarded;
-        menus.noAdsPopupController = MenuObject("NoAdsPopup", canvas, false, typeof(NoAdsPopupController)).GetComponent<NoAdsPopupController>();
         menus.moneyAnimator = MenuMoneyAnimator(canvas);
 
         MenuButton("PlayButton", main, menus.MainMenuPlayButtonClick);
@@ -96,6 +95,8 @@ public static partial class Scenes
         menus.MusicImg = MenuImage("MusicIcon", MenuButton("MusicButton", settings.transform, menus.SwapMusic).transform);
         menus.FXImg = MenuImage("FXIcon", MenuButton("FXButton", settings.transform, menus.SwapFX).transform);
         menus.BuyNoAdsButton = MenuButton("BuyNoAdsButton", settings.transform, menus.BuyNoAds);
+        menus.noAdsPopupController = menus.BuyNoAdsButton.gameObject.AddComponent<NoAdsPopupController>();
+        menus.noAdsPopupController.priceText = MenuText("BuyNoAdsPrice", menus.BuyNoAdsButton.transform, "~");
         menus.RestorePurchasesText = MenuText("RestorePurchasesText", settings.transform, "Restoring...", false).gameObject;
         menus.RestorePruchasesButton = MenuButton("RestorePurchasesButton", settings.transform, () => menus.RestorePurchasesText.SetActive(true), menus.RestorePurchases);
         menus.RestorePurchasesSuccess = MenuText("RestorePurchasesSuccess", settings.transform, "Purchases restored", false).gameObject;
@@ -122,6 +123,7 @@ public static partial class Scenes
         game.levelManager.arenaLevel = Assets.ArenaLevel;
         game.levelManager.arenaScenes = new SceneField[0];
         game.shopManager.shopItems = Assets.ShopCopters;
+        game.shopManager.inAppPurchases = new List<InAppPurchase> { new InAppPurchase { bundle = AdsManager.noAdsBundle, type = UnityEngine.Purchasing.ProductType.NonConsumable } };
         game.gameCenterManager.levelManager = game.levelManager;
         game.gameCenterManager.levelsToMarkAsFinished = new[] { 1, 2, 3 };
         game.gameCenterManager.coptersUnlockedAchievementsNumbers = new[] { 2, 4, 8 };

@@ -251,7 +251,13 @@ public class MenusUIManager : MonoBehaviour {
     }
 
     public void BuyNoAds() {
-
+        // A bought no-ads hides this button (AdsManager); a failed purchase plays the failure
+        // feedback.
+        ShopInApManager.buyProduct(AdsManager.noAdsBundle).ThenInMainThread(bought => {
+            if (!bought) {
+                iOSHapticFeedback.Instance.Trigger(iOSHapticFeedback.iOSFeedbackType.Failure);
+            }
+        });
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ public class ShopTests : MenuTest
         Assert.Contains("[image] TankProgress Progress 20%", page);
         Assert.DoesNotContain("NinjaButton", page);
         page = Do("click ShopNextButton");
-        Assert.Contains("[image] GoldPackLocked Lock\n  GoldPackPrice: ~", page);
+        Assert.Contains("[image] GoldPackLocked Lock\n  GoldPackPrice: $2.99", page);
         Assert.Contains("[button] ShopPrevButton\n", page);
         Assert.Contains("[button] ShopNextButton (can't be pressed)", page);
         Assert.Empty(Engine.Errors);

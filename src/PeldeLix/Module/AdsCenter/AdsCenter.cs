@@ -1,5 +1,9 @@
+using System.Collections;
 using RSG;
+using UnityEngine;
 using UnityEngine.Advertisements;
+using PeldeLix.Module.Notification;
+using PeldeLix.Tools.Unity;
 
 namespace PeldeLix.Module.AdsCenter
 {
@@ -8,6 +12,7 @@ namespace PeldeLix.Module.AdsCenter
 	/// </summary>
 	public class AdsCenter
 	{
+		private const string gameId = "YOUR_UNITY_ADS_GAME_ID";
 		private const string rewardedPlacement = "rewardedVideo";
 
 		public static string rewardedVideoFetchedNotification = "RewardedVideoFetchedNotification";
@@ -16,10 +21,37 @@ namespace PeldeLix.Module.AdsCenter
 
 		public bool IsRewardedReady { get { return Advertisement.IsReady(rewardedPlacement); } }
 
-		public static void Init(float apkwatchCheckInterval = 0f, float displayNotYetAvailableDelay = 0f)
+		/// <summary>
+		/// Initialises the ads service, then checks every apkwatchCheckInterval seconds (real time;
+		/// 0: every frame) whether a rewarded video is ready, and tells each change with
+		/// rewardedVideoFetchedNotification. displayNotYetAvailableDelay is kept for callers: this
+		/// module shows no message of its own.
+		/// </summary>
+		public static void Init(float apkwatchCheckInterval = 1f, float displayNotYetAvailableDelay = 0f)
 		{
 			Instance = new AdsCenter();
 			IsInitialized = true;
+			Advertisement.Initialize(gameId);
+			MainThreadExecutor.executeCoroutine(Instance.watchRewarded(apkwatchCheckInterval));
+		}
+
+		IEnumerator watchRewarded(float checkInterval)
+		{
+			bool ready = false;
+			float nextCheck = 0f;
+			while (true)
+			{
+				if (Time.unscaledTime >= nextCheck)
+				{
+					nextCheck = Time.unscaledTime + checkInterval;
+					if (IsRewardedReady != ready)
+					{
+						ready = !ready;
+						NotificationCenter.Default.SetValueAndForceNotify(rewardedVideoFetchedNotification, ready);
+					}
+				}
+				yield return null;
+			}
 		}
 
 		/// <summary>

@@ -61,7 +61,8 @@ namespace PeldeLix.Module.ShopLocal
 
 		/// <summary>
 		/// Syncs the items with their saved state, counts the unlocked ones and the unlocks not yet
-		/// seen, and selects the saved item, or the default one.
+		/// seen, selects the saved item, or the default one, and loads the store with the packs'
+		/// bundles.
 		/// </summary>
 		protected void Start() {
 			foreach (var item in shopItems)
@@ -71,6 +72,7 @@ namespace PeldeLix.Module.ShopLocal
 			string saved = DataCache.GetString(selectedKey);
 			playersItem = shopItems.Find(i => i.name == saved && i.isUnlocked()) ?? shopItems.Find(i => i.defaultItem);
 			UpdateShopUI();
+			ShopInApManager.Init(shopItems.Where(i => i.unlockType == UnlockType.PremiumPack).Select(i => i.premiumBundleId).ToList());
 		}
 
 		/// <summary>
