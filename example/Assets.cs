@@ -38,6 +38,7 @@ public static partial class Assets
                     level.name = "Level" + i;
                     level.number = i;
                     level.unlockedByDefault = i == 1;
+                    level.unlocked = level.unlockedByDefault; // as saved in the asset: the first Play starts level 1 unloaded
                     level.scene = Scene(Scenes.LevelScene(i));
                     levels.Add(level);
                 }

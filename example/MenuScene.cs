@@ -35,7 +35,7 @@ public static partial class Scenes
         menus.levelSelectionObjects = new List<GameObject> { levels.gameObject };
         menus.settingsObjects = new List<GameObject> { settings.gameObject };
         // The end screens come with their own issues; their canvases are placeholders here.
-        menus.endGameObjects = new List<GameObject> { MenuObject("EndGameCanvas", canvas, false) };
+        menus.endGameObjects = new List<GameObject> { MenuEndLevelScreen(canvas) };
         menus.endGameLostObjects = new List<GameObject> { MenuObject("EndGameLostCanvas", canvas, false) };
         menus.endArenaObjects = new List<GameObject> { MenuObject("EndArenaCanvas", canvas, false) };
         menus.LoadingCanvas = MenuObject("LoadingCanvas", canvas, false);
