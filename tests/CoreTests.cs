@@ -71,11 +71,11 @@ public class CoreTests : GameTest
     [Fact]
     public void DataCacheEntriesExpireUnlessTheirLifetimeIsMinusOne()
     {
-        DataCache.CacheValue(1, "short", 300, TIME_UNIT.Milliseconds);
+        DataCache.CacheValue(1, "short", 1000, TIME_UNIT.Milliseconds);
         DataCache.CacheValue(2, "forever", -1, TIME_UNIT.Milliseconds);
         DataCache.CacheValue(3, "day", 1, TIME_UNIT.Days);
         Assert.Equal(1, DataCache.GetInt("short", 0));
-        Thread.Sleep(350);
+        Thread.Sleep(1100);
         Assert.Equal(0, DataCache.GetInt("short", 0));
         Assert.DoesNotContain("short", DataCache.getAllKeys());
         Assert.Equal(2, DataCache.GetInt("forever", 0));
