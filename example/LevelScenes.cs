@@ -67,7 +67,7 @@ public static partial class Scenes
         BuildInGameUI(number);
     }
 
-    static void BuildInGameUI(int number)
+    static InGameUIManager BuildInGameUI(int number)
     {
         var ui = new GameObject("InGameUI").AddComponent<InGameUIManager>();
         var root = ui.transform;
@@ -137,6 +137,7 @@ public static partial class Scenes
         ui.LoadingText = LevelText("LoadingText", ui.LoadingCanvas.transform, "Loading...");
         ui.fadeDelay = 0.2f;
         ui.fadeDuration = 0.5f;
+        return ui;
     }
 
     /// <summary>A placeholder world object: a sprite with a box collider the size of its scale, tagged.</summary>

@@ -37,7 +37,7 @@ public static partial class Scenes
         // The end screens come with their own issues; their canvases are placeholders here.
         menus.endGameObjects = new List<GameObject> { MenuObject("EndGameCanvas", canvas, false) };
         menus.endGameLostObjects = new List<GameObject> { MenuObject("EndGameLostCanvas", canvas, false) };
-        menus.endArenaObjects = new List<GameObject> { MenuObject("EndArenaCanvas", canvas, false) };
+        menus.endArenaObjects = new List<GameObject> { MenuEndArena(menus, canvas) };
         menus.LoadingCanvas = MenuObject("LoadingCanvas", canvas, false);
         var loading = MenuTmp("LoadingText", menus.LoadingCanvas.transform, "LOADING");
         loading.gameObject.AddComponent<TextLoader>().text = loading;
@@ -53,10 +53,10 @@ public static partial class Scenes
         MenuButton("LevelsButton", main, menus.GoToLevelSelection);
         MenuButton("SettingsButton", main, menus.GoToSettings);
         menus.arenaUnlockedButton = MenuButton("ArenaButton", main, menus.GoToShopArena).gameObject;
-        var arenaLocked = MenuButton("ArenaLockedButton", main);
+        var arenaLocked = MenuButton("ArenaLockedButton", main, menus.GoToShopArena);
         arenaLocked.interactable = false;
         menus.arenaLockedButton = arenaLocked.gameObject;
-        menus.arenaUnlockAnimator = arenaLocked.gameObject.AddComponent<Animator>();
+        menus.arenaUnlockAnimator = MenuArenaUnlockAnimator(arenaLocked);
         menus.arenaUnlockAnimator.enabled = false;
         MenuButton("FreeCopterButton", main, rewarded.ShowPopup);
         MenuButton("LeaderboardsButton", main, menus.ShowLeaderboards);
@@ -120,7 +120,7 @@ public static partial class Scenes
         game.levelManager.levels = Assets.Levels;
         game.levelManager.levelsUI = new List<LevelUI>();
         game.levelManager.arenaLevel = Assets.ArenaLevel;
-        game.levelManager.arenaScenes = new SceneField[0];
+        game.levelManager.arenaScenes = Assets.ArenaScenes;
         game.shopManager.shopItems = Assets.ShopCopters;
         game.gameCenterManager.levelManager = game.levelManager;
         game.gameCenterManager.levelsToMarkAsFinished = new[] { 1, 2, 3 };
