@@ -35,7 +35,7 @@ public static partial class Scenes
         menus.shopObjects = new List<GameObject> { shop.gameObject };
         menus.levelSelectionObjects = new List<GameObject> { levels.gameObject };
         menus.settingsObjects = new List<GameObject> { settings.gameObject };
-        // The end screens come with their own issues; their canvases are placeholders here.
+        // Nothing sets EndGameLost (a lost level shows the level's own lost canvas), so its canvas is empty.
         menus.endGameObjects = new List<GameObject> { MenuEndLevelScreen(canvas) };
         menus.endGameLostObjects = new List<GameObject> { MenuObject("EndGameLostCanvas", canvas, false) };
         menus.endArenaObjects = new List<GameObject> { MenuEndArena(menus, canvas) };
