@@ -41,7 +41,8 @@ public static partial class Scenes
         camera.AddComponent<ProCamera2DShake>();
 
         LevelObject("Spawn", new Vector2(-14, 1), Vector2.zero);
-        LevelObject("Building", new Vector2(-2, -6), new Vector2(3, 6), "Building");
+        // The building's destructible sprite; its animator hands it the sprites its clips request.
+        LevelObject("Building", new Vector2(-2, -6), new Vector2(3, 6), "Building").AddComponent<Destructible2D.D2dAnimator>();
         LevelObject("WindZone", new Vector2(5, 0), new Vector2(3, 20), "WindZone", true);
         LevelObject("Water", new Vector2(0, -9), new Vector2(36, 2), "Water", true);
         LevelObject("LevelFinish", new Vector2(16, 0), new Vector2(2, 20), "LevelFinish", true);
