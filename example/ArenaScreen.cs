@@ -11,31 +11,31 @@ public static partial class Scenes
     /// </summary>
     static GameObject MenuEndArena(MenusUIManager menus, Transform canvas)
     {
-        var end = MenuObject("EndArenaCanvas", canvas, false, typeof(AudioSource), typeof(EndRoundArenaUI)).GetComponent<EndRoundArenaUI>();
+        var end = UiObject("EndArenaCanvas", canvas, false, typeof(AudioSource), typeof(EndRoundArenaUI)).GetComponent<EndRoundArenaUI>();
         var t = end.transform;
         end.audioSource = end.GetComponent<AudioSource>();
         end.audioSource.clip = Assets.Clip("ScoreCount", 1);
         end.heartImg = Assets.Sprite("HeartFull");
         end.heartLostImg = Assets.Sprite("HeartLost");
-        end.hearts = Enumerable.Range(1, 5).Select(i => MenuImage("ArenaEndHeart" + i, t, end.heartImg)).ToArray();
-        end.killedImage = MenuImage("ArenaEndKilledImage", t, Assets.Sprite("UFO"));
-        end.killedText = MenuTmp("ArenaEndKilled", t, "");
-        end.roundText = MenuTmp("ArenaEndRound", t, "");
-        end.roundExpText = MenuTmp("ArenaEndRoundExp", t, "");
+        end.hearts = Enumerable.Range(1, 5).Select(i => UiImage("ArenaEndHeart" + i, t, end.heartImg)).ToArray();
+        end.killedImage = UiImage("ArenaEndKilledImage", t, Assets.Sprite("UFO"));
+        end.killedText = UiTmp("ArenaEndKilled", t, "");
+        end.roundText = UiTmp("ArenaEndRound", t, "");
+        end.roundExpText = UiTmp("ArenaEndRoundExp", t, "");
         end.finishedTextColor = Color.green;
         end.notFinishedTextColor = Color.gray;
-        end.scoreText = MenuTmp("ArenaEndScore", t, "");
-        end.bestScoreText = MenuTmp("ArenaEndBestScore", t, "");
+        end.scoreText = UiTmp("ArenaEndScore", t, "");
+        end.bestScoreText = UiTmp("ArenaEndBestScore", t, "");
         end.xpUI = MenuXPBar(t);
-        end.collectibleShowerPS = new[] { MenuObject("ArenaEndDiamondShower", t, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+        end.collectibleShowerPS = new[] { UiObject("ArenaEndDiamondShower", t, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
 
-        var next = MenuButton("ArenaNextRoundButton", t, end.NextRound);
-        var restart = MenuButton("ArenaRestartButton", t, end.RestartArena);
-        var home = MenuButton("ArenaHomeButton", t, end.GoHome);
-        var ranks = MenuButton("ArenaRanksButton", t, menus.OpenArenaRanks);
-        end.EarnHeartButton = MenuButton("ArenaHeartButton", t, end.RewardedForHeart);
+        var next = UiButton("ArenaNextRoundButton", t, end.NextRound);
+        var restart = UiButton("ArenaRestartButton", t, end.RestartArena);
+        var home = UiButton("ArenaHomeButton", t, end.GoHome);
+        var ranks = UiButton("ArenaRanksButton", t, menus.OpenArenaRanks);
+        end.EarnHeartButton = UiButton("ArenaHeartButton", t, end.RewardedForHeart);
         end.EarnHeartButton.gameObject.AddComponent<Animator>();
-        end.blingBling = MenuImage("ArenaHeartBling", t, Assets.Sprite("Bling")).gameObject;
+        end.blingBling = UiImage("ArenaHeartBling", t, Assets.Sprite("Bling")).gameObject;
         end.endArenaButtons = new[] { restart, home, ranks };
         end.allButtons = new[] { next, restart, home, ranks, end.EarnHeartButton };
         return end.gameObject;

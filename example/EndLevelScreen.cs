@@ -17,22 +17,22 @@ public static partial class Scenes
     /// </summary>
     static GameObject MenuEndLevelScreen(Transform canvas)
     {
-        var end = MenuObject("EndGameCanvas", canvas, false, typeof(AudioSource), typeof(EndGameUI)).GetComponent<EndGameUI>();
+        var end = UiObject("EndGameCanvas", canvas, false, typeof(AudioSource), typeof(EndGameUI)).GetComponent<EndGameUI>();
         var t = end.transform;
         end.audioSource = end.GetComponent<AudioSource>();
         end.audioSource.clip = Assets.Clip("ScoreCount", 1);
-        end.hardCoreBackground = MenuImage("EndHardcoreBackground", t, Assets.Sprite("HardcoreBackground"), false).gameObject;
-        end.stageNumberText = MenuTmp("EndStage", t, "");
-        end.scoreText = MenuTmp("EndScore", t, "0");
-        end.bestScoreText = MenuTmp("EndBestScore", t, "0");
+        end.hardCoreBackground = UiImage("EndHardcoreBackground", t, Assets.Sprite("HardcoreBackground"), false).gameObject;
+        end.stageNumberText = UiTmp("EndStage", t, "");
+        end.scoreText = UiTmp("EndScore", t, "0");
+        end.bestScoreText = UiTmp("EndBestScore", t, "0");
         end.completedStarColor = Color.yellow;
         end.notCompletedStarColor = Color.gray;
         end.lifeStar = EndStar("Life", t, out end.lifePercentageText, out end.lifeEarnedDiamondsText);
         end.diamondsStar = EndStar("Pickups", t, out end.diamondsPercentageText, out end.diamondsEarnedDiamondsText);
         end.enemiesStar = EndStar("Enemies", t, out end.enemiesPercentageText, out end.enemiesEarnedDiamondsText);
         end.xpUI = MenuXPBar(t);
-        end.collectibleShowerPS = new[] { "Left", "Right" }.Select(side => MenuObject("DiamondShower" + side, t, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
-        end.blingBling = MenuImage("EndBlingBling", t, Assets.Sprite("BlingBling")).gameObject;
+        end.collectibleShowerPS = new[] { "Left", "Right" }.Select(side => UiObject("DiamondShower" + side, t, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
+        end.blingBling = UiImage("EndBlingBling", t, Assets.Sprite("BlingBling")).gameObject;
         end.buttons = new List<Button> {
             EndButton("EndNextButton", t, end.StartNextGame),
             EndButton("EndRestartButton", t, end.RestartLevel),
@@ -41,24 +41,24 @@ public static partial class Scenes
             EndButton("EndLeaderboardButton", t, end.ShowLevelLeaderboard),
         };
         end.x2Diamonds = EndButton("X2DiamondsButton", t, end.WatchRewarded);
-        MenuImage("X2DiamondsDiamond", end.x2Diamonds.transform, Assets.Sprite("Diamond"));
+        UiImage("X2DiamondsDiamond", end.x2Diamonds.transform, Assets.Sprite("Diamond"));
         return end.gameObject;
     }
 
     /// <summary>A star of the end screen, with its percentage and the diamonds it gives when full.</summary>
     static Image EndStar(string name, Transform parent, out TextMeshProUGUI percentage, out TextMeshProUGUI bonus)
     {
-        var star = MenuImage(name + "Star", parent, Assets.Sprite("Star"));
-        percentage = MenuTmp(name + "Percentage", star.transform, "0 %");
-        bonus = MenuTmp(name + "Bonus", star.transform, "");
+        var star = UiImage(name + "Star", parent, Assets.Sprite("Star"));
+        percentage = UiTmp(name + "Percentage", star.transform, "0 %");
+        bonus = UiTmp(name + "Bonus", star.transform, "");
         return star;
     }
 
     /// <summary>A button of the end screen with its icon.</summary>
     static Button EndButton(string name, Transform parent, UnityAction onClick)
     {
-        var button = MenuButton(name, parent, onClick);
-        MenuImage(name + "Icon", button.transform, Assets.Sprite(name + "Icon"));
+        var button = UiButton(name, parent, onClick);
+        UiImage(name + "Icon", button.transform, Assets.Sprite(name + "Icon"));
         return button;
     }
 }

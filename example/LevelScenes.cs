@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Com.LuisPedroFonseca.ProCamera2D;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -72,35 +71,35 @@ public static partial class Scenes
     {
         var ui = new GameObject("InGameUI").AddComponent<InGameUIManager>();
         var root = ui.transform;
-        ui.standardUI = LevelUi<RectTransform>("StandardUI", root).gameObject;
+        ui.standardUI = Ui<RectTransform>("StandardUI", root).gameObject;
         var hud = ui.standardUI.transform;
         ui.heartFull = Assets.Sprite("HeartFull");
         ui.heartLost = Assets.Sprite("HeartLost");
         ui.hearts = new List<Image>();
         for (int i = 1; i <= 5; i++)
-            ui.hearts.Add(LevelUi<Image>("Heart" + i, hud));
-        ui.enemiesCountText = LevelText("EnemiesKilled", hud, "0");
-        ui.enemiesTotalText = LevelText("EnemiesTotal", hud, "0");
-        ui.collectiblesCountText = LevelText("PickupsCollected", hud, "0");
-        ui.collectiblesTotalText = LevelText("PickupsTotal", hud, "0");
-        ui.pauseButton = LevelButton("PauseButton", hud, ui.Pause);
-        ui.joystick = LevelUi<Image>("Joystick", root).gameObject;
-        ui.fireButton = LevelUi<Image>("FireButton", root).gameObject;
-        ui.tutoArrows = LevelUi<Image>("TutoArrows", root, false).gameObject;
+            ui.hearts.Add(Ui<Image>("Heart" + i, hud));
+        ui.enemiesCountText = UiTmp("EnemiesKilled", hud, "0");
+        ui.enemiesTotalText = UiTmp("EnemiesTotal", hud, "0");
+        ui.collectiblesCountText = UiTmp("PickupsCollected", hud, "0");
+        ui.collectiblesTotalText = UiTmp("PickupsTotal", hud, "0");
+        ui.pauseButton = UiButton("PauseButton", hud, ui.Pause);
+        ui.joystick = Ui<Image>("Joystick", root).gameObject;
+        ui.fireButton = Ui<Image>("FireButton", root).gameObject;
+        ui.tutoArrows = Ui<Image>("TutoArrows", root, false).gameObject;
 
-        ui.arenaUI = LevelUi<RectTransform>("ArenaUI", root).gameObject;
+        ui.arenaUI = Ui<RectTransform>("ArenaUI", root).gameObject;
         var arena = ui.arenaUI.transform;
         ui.heartsArena = new List<Image>();
         for (int i = 1; i <= 5; i++)
-            ui.heartsArena.Add(LevelUi<Image>("ArenaHeart" + i, arena));
-        ui.timeTextArena = LevelText("ArenaTime", arena, "");
-        ui.diamondsTextArena = LevelText("ArenaDiamonds", arena, "0");
-        ui.endTimeTextArena = LevelText("ArenaEndTime", arena, "");
-        ui.startRoundTextArena = LevelText("RoundText", root, "");
+            ui.heartsArena.Add(Ui<Image>("ArenaHeart" + i, arena));
+        ui.timeTextArena = UiTmp("ArenaTime", arena, "");
+        ui.diamondsTextArena = UiTmp("ArenaDiamonds", arena, "0");
+        ui.endTimeTextArena = UiTmp("ArenaEndTime", arena, "");
+        ui.startRoundTextArena = UiTmp("RoundText", root, "");
         ui.startRoundTextArena.gameObject.SetActive(false);
 
-        ui.copterHitFeedbackRed = LevelUi<Image>("HitFlashRed", root, false).gameObject;
-        ui.copterHitFeedbackWhite = LevelUi<Image>("HitFlashWhite", root, false).gameObject;
+        ui.copterHitFeedbackRed = Ui<Image>("HitFlashRed", root, false).gameObject;
+        ui.copterHitFeedbackWhite = Ui<Image>("HitFlashWhite", root, false).gameObject;
         ui.hitColor = Color.red;
 
         // The pause panel slides in and out with the pause animator's clips.
@@ -112,30 +111,30 @@ public static partial class Scenes
         ui.swooshPlayer = LevelAudio("PauseSwoosh", pause.transform);
         ui.swooshIn = Assets.Clip("SwooshIn", 0.3f);
         ui.swooshOut = Assets.Clip("SwooshOut", 0.3f);
-        var panel = LevelUi<Image>("PausePanel", pause.transform, false).transform;
+        var panel = Ui<Image>("PausePanel", pause.transform, false).transform;
         pause.GetComponent<PauseClips>().panel = panel.gameObject;
-        ui.CurrentLevelText = LevelText("PauseLevelText", panel, number.ToString());
-        LevelButton("ResumeButton", panel, ui.Unpause);
-        ui.replayButton = LevelButton("PauseReplayButton", panel, ui.RestartLevel);
-        ui.homeButton = LevelButton("PauseHomeButton", panel, ui.GoHome);
-        LevelButton("PauseMusicButton", panel, ui.MusicClick);
-        ui.pauseMusicButtonImg = LevelUi<Image>("MusicIcon", panel);
-        LevelButton("PauseFXButton", panel, ui.FXClick);
-        ui.pauseFXButtonImg = LevelUi<Image>("FXIcon", panel);
+        ui.CurrentLevelText = UiTmp("PauseLevelText", panel, number.ToString());
+        UiButton("ResumeButton", panel, ui.Unpause);
+        ui.replayButton = UiButton("PauseReplayButton", panel, ui.RestartLevel);
+        ui.homeButton = UiButton("PauseHomeButton", panel, ui.GoHome);
+        UiButton("PauseMusicButton", panel, ui.MusicClick);
+        ui.pauseMusicButtonImg = Ui<Image>("MusicIcon", panel);
+        UiButton("PauseFXButton", panel, ui.FXClick);
+        ui.pauseFXButtonImg = Ui<Image>("FXIcon", panel);
         ui.MusicOnSprite = Assets.Sprite("MusicOn");
         ui.MusicOffSprite = Assets.Sprite("MusicOff");
         ui.FXOnSprite = Assets.Sprite("FXOn");
         ui.FXOffSprite = Assets.Sprite("FXOff");
 
-        ui.LostCanvas = LevelUi<Image>("LostCanvas", root, false).gameObject;
+        ui.LostCanvas = Ui<Image>("LostCanvas", root, false).gameObject;
         var lost = ui.LostCanvas.transform;
-        LevelText("LostTitle", lost, "You lost");
-        LevelButton("LostHomeButton", lost, ui.GoHome);
-        LevelButton("LostRestartButton", lost, ui.RestartLevel);
+        UiTmp("LostTitle", lost, "You lost");
+        UiButton("LostHomeButton", lost, ui.GoHome);
+        UiButton("LostRestartButton", lost, ui.RestartLevel);
 
-        ui.LoadingCanvas = LevelUi<RawImage>("LoadingCanvas", root);
-        ui.LoadingAlien = LevelUi<Image>("LoadingAlien", ui.LoadingCanvas.transform);
-        ui.LoadingText = LevelText("LoadingText", ui.LoadingCanvas.transform, "Loading...");
+        ui.LoadingCanvas = Ui<RawImage>("LoadingCanvas", root);
+        ui.LoadingAlien = Ui<Image>("LoadingAlien", ui.LoadingCanvas.transform);
+        ui.LoadingText = UiTmp("LoadingText", ui.LoadingCanvas.transform, "Loading...");
         ui.fadeDelay = 0.2f;
         ui.fadeDuration = 0.5f;
         return ui;
@@ -162,28 +161,6 @@ public static partial class Scenes
         g.transform.SetParent(parent);
         g.GetComponent<AudioSource>().clip = Assets.Clip(name, 0.5f);
         return g.GetComponent<AudioSourcePlayer>();
-    }
-
-    static T LevelUi<T>(string name, Transform parent, bool active = true) where T : Component
-    {
-        var g = new GameObject(name, typeof(RectTransform), typeof(T));
-        g.transform.SetParent(parent);
-        g.SetActive(active);
-        return g.GetComponent<T>();
-    }
-
-    static TextMeshProUGUI LevelText(string name, Transform parent, string text)
-    {
-        var t = LevelUi<TextMeshProUGUI>(name, parent);
-        t.text = text;
-        return t;
-    }
-
-    static Button LevelButton(string name, Transform parent, UnityAction onClick)
-    {
-        var b = LevelUi<Button>(name, parent);
-        b.onClick.AddListener(onClick);
-        return b;
     }
 }
 

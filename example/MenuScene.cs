@@ -9,7 +9,6 @@ using PeldeLix.Modules.Local.LocalNotifications;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -20,27 +19,27 @@ public static partial class Scenes
     {
         MainCamera().GetComponent<AudioSource>().loop = true;
         var gameManager = MenuGameManager();
-        var menus = MenuObject("MenusCanvas", null, false, typeof(MenusUIManager)).GetComponent<MenusUIManager>();
-        var splash = MenuObject("Splash", null, true, typeof(Image), typeof(SplashManager)).GetComponent<SplashManager>();
+        var menus = UiObject("MenusCanvas", null, false, typeof(MenusUIManager)).GetComponent<MenusUIManager>();
+        var splash = UiObject("Splash", null, true, typeof(Image), typeof(SplashManager)).GetComponent<SplashManager>();
         splash.bg = splash.GetComponent<Image>();
         splash.gameManager = gameManager.gameObject;
         splash.mainMenu = menus.gameObject;
 
         var canvas = menus.transform;
-        var main = MenuObject("MainMenu", canvas).transform;
-        var shop = MenuObject("ShopCanvas", canvas, false).transform;
-        var levels = MenuObject("LevelSelectionCanvas", canvas, false).transform;
-        var settings = MenuObject("SettingsCanvas", canvas, false, typeof(Animator), typeof(SettingsManager)).GetComponent<SettingsManager>();
+        var main = UiObject("MainMenu", canvas).transform;
+        var shop = UiObject("ShopCanvas", canvas, false).transform;
+        var levels = UiObject("LevelSelectionCanvas", canvas, false).transform;
+        var settings = UiObject("SettingsCanvas", canvas, false, typeof(Animator), typeof(SettingsManager)).GetComponent<SettingsManager>();
         menus.mainMenuObjects = new List<GameObject> { main.gameObject };
         menus.shopObjects = new List<GameObject> { shop.gameObject };
         menus.levelSelectionObjects = new List<GameObject> { levels.gameObject };
         menus.settingsObjects = new List<GameObject> { settings.gameObject };
         // Nothing sets EndGameLost (a lost level shows the level's own lost canvas), so its canvas is empty.
         menus.endGameObjects = new List<GameObject> { MenuEndLevelScreen(canvas) };
-        menus.endGameLostObjects = new List<GameObject> { MenuObject("EndGameLostCanvas", canvas, false) };
+        menus.endGameLostObjects = new List<GameObject> { UiObject("EndGameLostCanvas", canvas, false) };
         menus.endArenaObjects = new List<GameObject> { MenuEndArena(menus, canvas) };
-        menus.LoadingCanvas = MenuObject("LoadingCanvas", canvas, false);
-        var loading = MenuTmp("LoadingText", menus.LoadingCanvas.transform, "LOADING");
+        menus.LoadingCanvas = UiObject("LoadingCanvas", canvas, false);
+        var loading = UiTmp("LoadingText", menus.LoadingCanvas.transform, "LOADING");
         loading.gameObject.AddComponent<TextLoader>().text = loading;
         var gift = MenuGiftPopup(canvas);
         var rewarded = MenuRewardedPopup(canvas);
@@ -48,67 +47,67 @@ public static partial class Scenes
         menus.rewardedPopupController = rewarded;
         menus.moneyAnimator = MenuMoneyAnimator(canvas);
 
-        MenuButton("PlayButton", main, menus.MainMenuPlayButtonClick);
-        MenuButton("ShopButton", main, menus.GoToShop);
-        MenuButton("LevelsButton", main, menus.GoToLevelSelection);
-        MenuButton("SettingsButton", main, menus.GoToSettings);
-        menus.arenaUnlockedButton = MenuButton("ArenaButton", main, menus.GoToShopArena).gameObject;
-        var arenaLocked = MenuButton("ArenaLockedButton", main, menus.GoToShopArena);
+        UiButton("PlayButton", main, menus.MainMenuPlayButtonClick);
+        UiButton("ShopButton", main, menus.GoToShop);
+        UiButton("LevelsButton", main, menus.GoToLevelSelection);
+        UiButton("SettingsButton", main, menus.GoToSettings);
+        menus.arenaUnlockedButton = UiButton("ArenaButton", main, menus.GoToShopArena).gameObject;
+        var arenaLocked = UiButton("ArenaLockedButton", main, menus.GoToShopArena);
         arenaLocked.interactable = false;
         menus.arenaLockedButton = arenaLocked.gameObject;
         menus.arenaUnlockAnimator = MenuArenaUnlockAnimator(arenaLocked);
         menus.arenaUnlockAnimator.enabled = false;
-        MenuButton("FreeCopterButton", main, rewarded.ShowPopup);
-        MenuButton("LeaderboardsButton", main, menus.ShowLeaderboards);
-        MenuButton("AchievementsButton", main, menus.ShowAchievements);
+        UiButton("FreeCopterButton", main, rewarded.ShowPopup);
+        UiButton("LeaderboardsButton", main, menus.ShowLeaderboards);
+        UiButton("AchievementsButton", main, menus.ShowAchievements);
 
-        menus.ShopUnlockedText = MenuText("ShopUnlockedText", shop, "");
+        menus.ShopUnlockedText = UiText("ShopUnlockedText", shop, "");
         menus.shopXpUi = MenuXPBar(shop);
         menus.shopScrollView = MenuScrollView("Shop", shop, 3);
         var copters = Assets.ShopCopters;
         for (int i = 0; i < copters.Count; i++)
             MenuShopTile(copters[i], menus.shopScrollView.ChildObjects[i / 3].transform);
-        MenuObject("SelectAudioPlayer", shop, true, typeof(AudioSource)).GetComponent<AudioSource>().clip = Assets.Clip("Select", 0.3f);
-        MenuButton("ShopRewardedButton", shop, menus.WatchRewardedShop);
-        menus.shopPlayButton = MenuButton("ShopPlayButton", shop, menus.GoToLevelSelection).gameObject;
-        menus.shopArenaPlayButton = MenuButton("ShopArenaPlayButton", shop, menus.StartArena).gameObject;
-        MenuButton("ShopBackButton", shop, menus.GoToMenu);
+        UiObject("SelectAudioPlayer", shop, true, typeof(AudioSource)).GetComponent<AudioSource>().clip = Assets.Clip("Select", 0.3f);
+        UiButton("ShopRewardedButton", shop, menus.WatchRewardedShop);
+        menus.shopPlayButton = UiButton("ShopPlayButton", shop, menus.GoToLevelSelection).gameObject;
+        menus.shopArenaPlayButton = UiButton("ShopArenaPlayButton", shop, menus.StartArena).gameObject;
+        UiButton("ShopBackButton", shop, menus.GoToMenu);
 
-        menus.normalBackGround = MenuImage("NormalBackground", levels, Assets.Sprite("NormalBackground"));
-        menus.hardcoreBackGround = MenuImage("HardcoreBackground", levels, Assets.Sprite("HardcoreBackground"));
-        menus.LevelUnlockedText = MenuText("LevelUnlockedText", levels, "");
-        menus.normalModeButton = MenuButton("NormalModeButton", levels, menus.SetNormalMode);
-        menus.normalModeButtonSelected = MenuButton("NormalModeButtonSelected", levels);
-        menus.hardcoreModeButton = MenuButton("HardcoreModeButton", levels, menus.SetHardcoreMode);
-        menus.hardcoreModeButtonSelected = MenuButton("HardcoreModeButtonSelected", levels);
+        menus.normalBackGround = UiImage("NormalBackground", levels, Assets.Sprite("NormalBackground"));
+        menus.hardcoreBackGround = UiImage("HardcoreBackground", levels, Assets.Sprite("HardcoreBackground"));
+        menus.LevelUnlockedText = UiText("LevelUnlockedText", levels, "");
+        menus.normalModeButton = UiButton("NormalModeButton", levels, menus.SetNormalMode);
+        menus.normalModeButtonSelected = UiButton("NormalModeButtonSelected", levels);
+        menus.hardcoreModeButton = UiButton("HardcoreModeButton", levels, menus.SetHardcoreMode);
+        menus.hardcoreModeButtonSelected = UiButton("HardcoreModeButtonSelected", levels);
         menus.levelScrollView = MenuScrollView("Level", levels, 2);
         var levelAssets = Assets.Levels.Concat(new Level[] { null }).ToList();
         for (int i = 0; i < levelAssets.Count; i++)
             MenuLevelButton(levelAssets[i], menus.levelScrollView.ChildObjects[i / 2].transform);
-        MenuButton("LevelsBackButton", levels, menus.GoToMenu);
+        UiButton("LevelsBackButton", levels, menus.GoToMenu);
 
         settings.animator = settings.GetComponent<Animator>();
-        settings.BG = MenuImage("SettingsBG", settings.transform, Assets.Sprite("SettingsBG")).gameObject;
+        settings.BG = UiImage("SettingsBG", settings.transform, Assets.Sprite("SettingsBG")).gameObject;
         menus.MusicOn = Assets.Sprite("MusicOn");
         menus.MusicOff = Assets.Sprite("MusicOff");
         menus.FXOn = Assets.Sprite("FXOn");
         menus.FXOff = Assets.Sprite("FXOff");
-        menus.MusicImg = MenuImage("MusicIcon", MenuButton("MusicButton", settings.transform, menus.SwapMusic).transform);
-        menus.FXImg = MenuImage("FXIcon", MenuButton("FXButton", settings.transform, menus.SwapFX).transform);
-        menus.BuyNoAdsButton = MenuButton("BuyNoAdsButton", settings.transform, menus.BuyNoAds);
+        menus.MusicImg = UiImage("MusicIcon", UiButton("MusicButton", settings.transform, menus.SwapMusic).transform);
+        menus.FXImg = UiImage("FXIcon", UiButton("FXButton", settings.transform, menus.SwapFX).transform);
+        menus.BuyNoAdsButton = UiButton("BuyNoAdsButton", settings.transform, menus.BuyNoAds);
         menus.noAdsPopupController = menus.BuyNoAdsButton.gameObject.AddComponent<NoAdsPopupController>();
-        menus.noAdsPopupController.priceText = MenuText("BuyNoAdsPrice", menus.BuyNoAdsButton.transform, "~");
-        menus.RestorePurchasesText = MenuText("RestorePurchasesText", settings.transform, "Restoring...", false).gameObject;
-        menus.RestorePruchasesButton = MenuButton("RestorePurchasesButton", settings.transform, () => menus.RestorePurchasesText.SetActive(true), menus.RestorePurchases);
-        menus.RestorePurchasesSuccess = MenuText("RestorePurchasesSuccess", settings.transform, "Purchases restored", false).gameObject;
-        menus.RestorePurchasesFail = MenuText("RestorePurchasesFail", settings.transform, "Restore failed", false).gameObject;
-        MenuButton("SettingsBackButton", settings.transform, settings.Hide, settings.GoToMenu);
+        menus.noAdsPopupController.priceText = UiText("BuyNoAdsPrice", menus.BuyNoAdsButton.transform, "~");
+        menus.RestorePurchasesText = UiText("RestorePurchasesText", settings.transform, "Restoring...", false).gameObject;
+        menus.RestorePruchasesButton = UiButton("RestorePurchasesButton", settings.transform, () => menus.RestorePurchasesText.SetActive(true), menus.RestorePurchases);
+        menus.RestorePurchasesSuccess = UiText("RestorePurchasesSuccess", settings.transform, "Purchases restored", false).gameObject;
+        menus.RestorePurchasesFail = UiText("RestorePurchasesFail", settings.transform, "Restore failed", false).gameObject;
+        UiButton("SettingsBackButton", settings.transform, settings.Hide, settings.GoToMenu);
     }
 
     /// <summary>The GameManager object, inactive, with every manager the game carries across scenes.</summary>
     static GameManager MenuGameManager()
     {
-        var g = MenuObject("GameManager", null, false, typeof(GameManager), typeof(LevelManager), typeof(ShopManager), typeof(SoundManager),
+        var g = UiObject("GameManager", null, false, typeof(GameManager), typeof(LevelManager), typeof(ShopManager), typeof(SoundManager),
             typeof(AnalyticsManager), typeof(AdsManager), typeof(GameCenterManager), typeof(ArenaState), typeof(QuickActionsManager), typeof(PlayerXPManager));
         var game = g.GetComponent<GameManager>();
         game.menuScene = Assets.Scene(Menu);
@@ -159,7 +158,7 @@ public static partial class Scenes
         sound.inGameMusicStartingTimes = new[] { 0f, 60f, 120f };
         sound.winJingles = new[] { Assets.Clip("WinJingle", 3) };
         sound.lostJingles = new[] { Assets.Clip("LoseJingle", 3) };
-        sound.jingleAudioSource = MenuObject("JingleAudioSource", g.transform, true, typeof(AudioSource)).GetComponent<AudioSource>();
+        sound.jingleAudioSource = UiObject("JingleAudioSource", g.transform, true, typeof(AudioSource)).GetComponent<AudioSource>();
         return game;
     }
 
@@ -168,10 +167,10 @@ public static partial class Scenes
     /// </summary>
     static HorizontalScrollSnap MenuScrollView(string name, Transform parent, int pages)
     {
-        var view = MenuObject(name + "ScrollView", parent, true, typeof(HorizontalScrollSnap), typeof(ScrollArrowHandler)).GetComponent<HorizontalScrollSnap>();
-        view.ChildObjects = Enumerable.Range(1, pages).Select(i => MenuObject(name + "Page" + i, view.transform)).ToArray();
-        view.PrevButton = MenuButton(name + "PrevButton", parent).gameObject;
-        view.NextButton = MenuButton(name + "NextButton", parent).gameObject;
+        var view = UiObject(name + "ScrollView", parent, true, typeof(HorizontalScrollSnap), typeof(ScrollArrowHandler)).GetComponent<HorizontalScrollSnap>();
+        view.ChildObjects = Enumerable.Range(1, pages).Select(i => UiObject(name + "Page" + i, view.transform)).ToArray();
+        view.PrevButton = UiButton(name + "PrevButton", parent).gameObject;
+        view.NextButton = UiButton(name + "NextButton", parent).gameObject;
         view.OnSelectionPageChangedEvent.AddListener(view.GetComponent<ScrollArrowHandler>().HandleArrows);
         return view;
     }
@@ -183,33 +182,33 @@ public static partial class Scenes
     /// </summary>
     static void MenuShopTile(ShopItem item, Transform page)
     {
-        var ui = MenuButton(item.name + "Button", page, item.Click).gameObject.AddComponent<ShopItemUI>();
+        var ui = UiButton(item.name + "Button", page, item.Click).gameObject.AddComponent<ShopItemUI>();
         ui.shopItem = item;
-        ui.itemImage = MenuImage(item.name + "Image", ui.transform);
-        ui.lockedObject = MenuImage(item.name + "Locked", ui.transform, Assets.Sprite("Lock")).gameObject;
-        ui.selectedObject = MenuImage(item.name + "Selected", ui.transform, Assets.Sprite("Selected"), false).gameObject;
-        ui.newBadge = MenuImage(item.name + "New", ui.transform, Assets.Sprite("New"), false).gameObject;
+        ui.itemImage = UiImage(item.name + "Image", ui.transform);
+        ui.lockedObject = UiImage(item.name + "Locked", ui.transform, Assets.Sprite("Lock")).gameObject;
+        ui.selectedObject = UiImage(item.name + "Selected", ui.transform, Assets.Sprite("Selected"), false).gameObject;
+        ui.newBadge = UiImage(item.name + "New", ui.transform, Assets.Sprite("New"), false).gameObject;
         var locked = ui.lockedObject.transform;
         if (item.unlockType == UnlockType.Rewarded)
-            ui.remainingRewardedText = MenuText(item.name + "Ads", locked, "");
+            ui.remainingRewardedText = UiText(item.name + "Ads", locked, "");
         else if (item.unlockType == UnlockType.Achievement)
-            ui.progressImage = MenuImage(item.name + "Progress", locked, Assets.Sprite("Progress"));
+            ui.progressImage = UiImage(item.name + "Progress", locked, Assets.Sprite("Progress"));
         else if (item.unlockType == UnlockType.PremiumPack)
-            ui.PremiumPackPriceText = MenuText(item.name + "Price", locked, "");
+            ui.PremiumPackPriceText = UiText(item.name + "Price", locked, "");
     }
 
     /// <summary>A level's button (normal and hardcore images, number, three stars); no level makes the SOON button.</summary>
     static void MenuLevelButton(Level level, Transform page)
     {
         string name = level != null ? "Level" + level.number : "Soon";
-        var ui = MenuObject(name, page, true, typeof(Animator), typeof(LevelUI)).GetComponent<LevelUI>();
+        var ui = UiObject(name, page, true, typeof(Animator), typeof(LevelUI)).GetComponent<LevelUI>();
         ui.level = level;
         ui.animator = ui.GetComponent<Animator>();
-        ui.button = MenuButton(name + "Button", ui.transform, ui.StartLevel);
-        ui.imgHolder = MenuImage(name + "Image", ui.transform);
-        ui.imgHolderHardcore = MenuButton(name + "HardcoreButton", ui.transform, ui.StartLevel).GetComponent<Image>();
-        ui.nameText = MenuText(name + "Name", ui.transform, "");
-        ui.stars = Enumerable.Range(1, 3).Select(i => MenuImage(name + "Star" + i, ui.transform, Assets.Sprite("Star"))).ToList();
+        ui.button = UiButton(name + "Button", ui.transform, ui.StartLevel);
+        ui.imgHolder = UiImage(name + "Image", ui.transform);
+        ui.imgHolderHardcore = UiButton(name + "HardcoreButton", ui.transform, ui.StartLevel).GetComponent<Image>();
+        ui.nameText = UiText(name + "Name", ui.transform, "");
+        ui.stars = Enumerable.Range(1, 3).Select(i => UiImage(name + "Star" + i, ui.transform, Assets.Sprite("Star"))).ToList();
         ui.completedStarImg = Color.yellow;
         ui.notCompletedStarImg = Color.gray;
         ui.lockedSprite = Assets.Sprite("LevelLocked");
@@ -229,14 +228,14 @@ public static partial class Scenes
     /// <summary>The shop's experience bar (PlayerXPUI), with the sound its count plays.</summary>
     static PlayerXPUI MenuXPBar(Transform parent)
     {
-        var xp = MenuObject("XPBar", parent, true, typeof(AudioSource), typeof(PlayerXPUI)).GetComponent<PlayerXPUI>();
+        var xp = UiObject("XPBar", parent, true, typeof(AudioSource), typeof(PlayerXPUI)).GetComponent<PlayerXPUI>();
         xp.GetComponent<AudioSource>().clip = Assets.Clip("XPCount", 1);
-        xp.levelText = MenuTmp("XPLevel", xp.transform, "");
-        xp.expProgression = MenuImage("XPFill", xp.transform, Assets.Sprite("XPFill"));
-        xp.currentExpText = MenuTmp("XPCurrent", xp.transform, "");
-        xp.requiredExpText = MenuTmp("XPRequired", xp.transform, "");
-        xp.nextLevelText = MenuTmp("XPNextLevel", xp.transform, "");
-        xp.giftGameObject = MenuImage("XPGift", xp.transform, Assets.Sprite("Gift")).gameObject;
+        xp.levelText = UiTmp("XPLevel", xp.transform, "");
+        xp.expProgression = UiImage("XPFill", xp.transform, Assets.Sprite("XPFill"));
+        xp.currentExpText = UiTmp("XPCurrent", xp.transform, "");
+        xp.requiredExpText = UiTmp("XPRequired", xp.transform, "");
+        xp.nextLevelText = UiTmp("XPNextLevel", xp.transform, "");
+        xp.giftGameObject = UiImage("XPGift", xp.transform, Assets.Sprite("Gift")).gameObject;
         return xp;
     }
 
@@ -246,13 +245,13 @@ public static partial class Scenes
     /// </summary>
     static UnlockGiftAnimationController MenuGiftPopup(Transform canvas)
     {
-        var gift = MenuObject("GiftPopup", canvas, true, typeof(Animator), typeof(AudioSourcePlayer), typeof(PopupClip), typeof(UnlockGiftAnimationController)).GetComponent<UnlockGiftAnimationController>();
+        var gift = UiObject("GiftPopup", canvas, true, typeof(Animator), typeof(AudioSourcePlayer), typeof(PopupClip), typeof(UnlockGiftAnimationController)).GetComponent<UnlockGiftAnimationController>();
         var panel = MenuPopupPanel("Gift", gift.gameObject);
-        gift.unlockedItemImage = MenuImage("GiftItemImage", panel);
-        gift.unlockedItemGreyImage = MenuImage("GiftItemGreyImage", panel);
-        gift.unlockedItemWeaponImage = MenuImage("GiftWeaponImage", panel);
-        MenuButton("GiftButton", panel, gift.ClickOnGift);
-        gift.confettis = new[] { MenuObject("GiftConfetti", panel, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+        gift.unlockedItemImage = UiImage("GiftItemImage", panel);
+        gift.unlockedItemGreyImage = UiImage("GiftItemGreyImage", panel);
+        gift.unlockedItemWeaponImage = UiImage("GiftWeaponImage", panel);
+        UiButton("GiftButton", panel, gift.ClickOnGift);
+        gift.confettis = new[] { UiObject("GiftConfetti", panel, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
         gift.giftPlayer = gift.GetComponent<AudioSourcePlayer>();
         gift.giftAppear = Assets.Clip("GiftAppear", 0.5f);
         gift.giftDisappear = Assets.Clip("GiftDisappear", 0.5f);
@@ -268,15 +267,15 @@ public static partial class Scenes
     /// </summary>
     static RewardedPopupController MenuRewardedPopup(Transform canvas)
     {
-        var popup = MenuObject("RewardedPopup", canvas, true, typeof(Animator), typeof(AudioSourcePlayer), typeof(PopupClip), typeof(RewardedPopupController)).GetComponent<RewardedPopupController>();
+        var popup = UiObject("RewardedPopup", canvas, true, typeof(Animator), typeof(AudioSourcePlayer), typeof(PopupClip), typeof(RewardedPopupController)).GetComponent<RewardedPopupController>();
         var panel = MenuPopupPanel("Rewarded", popup.gameObject);
-        popup.unlockedItemImage = MenuImage("RewardedItemImage", panel);
-        popup.unlockedItemGreyImage = MenuImage("RewardedItemGreyImage", panel);
-        popup.unlockedItemWeaponImage = MenuImage("RewardedWeaponImage", panel);
-        popup.remainingVideosText = MenuTmp("RewardedRemaining", panel, "");
-        MenuButton("RewardedWatchButton", panel, popup.StartRewarded);
-        MenuButton("RewardedCloseButton", panel, popup.Close);
-        popup.confettis = new[] { MenuObject("RewardedConfetti", panel, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+        popup.unlockedItemImage = UiImage("RewardedItemImage", panel);
+        popup.unlockedItemGreyImage = UiImage("RewardedItemGreyImage", panel);
+        popup.unlockedItemWeaponImage = UiImage("RewardedWeaponImage", panel);
+        popup.remainingVideosText = UiTmp("RewardedRemaining", panel, "");
+        UiButton("RewardedWatchButton", panel, popup.StartRewarded);
+        UiButton("RewardedCloseButton", panel, popup.Close);
+        popup.confettis = new[] { UiObject("RewardedConfetti", panel, true, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
         popup.giftPlayer = popup.GetComponent<AudioSourcePlayer>();
         popup.giftAppear = Assets.Clip("GiftAppear", 0.5f);
         popup.giftDisappear = Assets.Clip("GiftDisappear", 0.5f);
@@ -290,7 +289,7 @@ public static partial class Scenes
     /// <summary>A popup's panel, hidden, and the clip events both popups share.</summary>
     static Transform MenuPopupPanel(string name, GameObject popup)
     {
-        var panel = MenuObject(name + "Panel", popup.transform, false);
+        var panel = UiObject(name + "Panel", popup.transform, false);
         popup.GetComponent<PopupClip>().panel = panel;
         var animator = popup.GetComponent<Animator>();
         animator.AddEvent("Show", "ShowPanel", 0);
@@ -305,7 +304,7 @@ public static partial class Scenes
     /// <summary>The money animator and the coin each of its bursts copies.</summary>
     static CollectedMoneyAnimator MenuMoneyAnimator(Transform canvas)
     {
-        var animator = MenuObject("MoneyAnimator", canvas, true, typeof(CollectedMoneyAnimator)).GetComponent<CollectedMoneyAnimator>();
+        var animator = UiObject("MoneyAnimator", canvas, true, typeof(CollectedMoneyAnimator)).GetComponent<CollectedMoneyAnimator>();
         var coin = Engine.NewPrefab("Coin", null, typeof(SpriteRenderer), typeof(EasingTransition));
         coin.GetComponent<SpriteRenderer>().sprite = Assets.Sprite("Coin");
         animator.prefab = coin.GetComponent<EasingTransition>();
@@ -319,43 +318,6 @@ public static partial class Scenes
     }
 
     /// <summary>A UI object (RectTransform) under parent.</summary>
-    static GameObject MenuObject(string name, Transform parent, bool active = true, params Type[] components)
-    {
-        var g = new GameObject(name, new[] { typeof(RectTransform) }.Concat(components).ToArray());
-        if (parent != null)
-            g.transform.SetParent(parent, false);
-        g.SetActive(active);
-        return g;
-    }
-
-    static Button MenuButton(string name, Transform parent, params UnityAction[] onClick)
-    {
-        var button = MenuObject(name, parent, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-        foreach (var action in onClick)
-            button.onClick.AddListener(action);
-        return button;
-    }
-
-    static Image MenuImage(string name, Transform parent, Sprite sprite = null, bool active = true)
-    {
-        var image = MenuObject(name, parent, active, typeof(Image)).GetComponent<Image>();
-        image.sprite = sprite;
-        return image;
-    }
-
-    static Text MenuText(string name, Transform parent, string text, bool active = true)
-    {
-        var t = MenuObject(name, parent, active, typeof(Text)).GetComponent<Text>();
-        t.text = text;
-        return t;
-    }
-
-    static TextMeshProUGUI MenuTmp(string name, Transform parent, string text)
-    {
-        var t = MenuObject(name, parent, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        t.text = text;
-        return t;
-    }
 }
 
 /// <summary>
