@@ -25,7 +25,6 @@ namespace UnityEngine
         public bool isPlaying => playing && enabled && gameObject.activeInHierarchy && clip != null && (loop || time < clip.length);
         public void Play() { playing = true; startedAt = Time.unscaledTime; }
         public void Stop() { playing = false; offset = 0; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { if (clip == null) clip = c; Play(); }
     }
 
     public class AudioListener : Behaviour

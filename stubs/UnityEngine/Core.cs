@@ -100,7 +100,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
         public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { store = new Store(); Save(); }
     }
 
     /// <summary>The engine's cache of downloaded asset bundles; it only counts how often it is cleared.</summary>

@@ -48,8 +48,6 @@ namespace UnityEngine.StandIn
         /// <summary>Every object of the loaded scenes, in hierarchy order.</summary>
         public static IEnumerable<GameObject> Objects => World.All().Where(g => !g.destroyed);
 
-        public static bool IsLive(GameObject g) => g != null && g.activeInHierarchy;
-
         /// <summary>The app goes to the background (true) or comes back (false).</summary>
         public static void Pause(bool paused) { World.Broadcast("OnApplicationPause", paused); }
         public static void Focus(bool focus) { World.Broadcast("OnApplicationFocus", focus); }

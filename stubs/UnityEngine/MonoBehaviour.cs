@@ -9,11 +9,8 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, onEnabled, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { World.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { World.Invoke(this, methodName, time); }
         public void CancelInvoke() { World.CancelInvoke(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

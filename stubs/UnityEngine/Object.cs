@@ -80,7 +80,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) World.EnabledChanged(mb);
             }
         }
-        public bool isActiveAndEnabled => enabledFlag && go.activeInHierarchy;
     }
 
     public sealed class GameObject : Object
@@ -153,7 +152,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => World.AllActive().FirstOrDefault(g => g.name == name);
         public static GameObject FindWithTag(string tag) => World.AllActive().FirstOrDefault(g => g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => World.AllActive().Where(g => g.tag == tag).ToArray();
     }
 
@@ -183,7 +181,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 

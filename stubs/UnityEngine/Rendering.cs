@@ -111,7 +111,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void ResetTrigger(string name) { triggers.Remove(name); }
-        public bool IsTriggerSet(string name) => triggers.Contains(name);
 
         public void SetTrigger(string name)
         {
