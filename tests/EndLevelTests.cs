@@ -16,12 +16,6 @@ public class EndLevelTests : MenuTest
     static Level Level1 => Assets.Levels[0];
     static string Scene => SceneManager.GetActiveScene().name;
 
-    static void Start()
-    {
-        StartGame();
-        Engine.Run(3);
-    }
-
     /// <summary>
     /// Flies the level just started to its finish, along the pickups (high) or under the UFOs
     /// (low), and returns when the Menu is back; waitEnd also lets the end screen finish.
@@ -38,7 +32,7 @@ public class EndLevelTests : MenuTest
     public void AWonLevelPlaysTheEndScreenAndSavesTheLevel()
     {
         DataCache.CacheValue(180, "PlayerExpKey");
-        Start();
+        Launch();
         Do("click PlayButton");
         Fly(false, false);
         string screen = Do("wait 0.3");
@@ -84,7 +78,7 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void EndScreenButtonsDoubleTheExperienceAndLeadOn()
     {
-        Start();
+        Launch();
         Do("click PlayButton");
         Fly();
         Engine.Printed.Clear();
@@ -117,11 +111,11 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void ProgressIsReadBackAfterARestartAndAHardcoreWinLeadsToTheNextTwin()
     {
-        Start();
+        Launch();
         Do("click PlayButton");
         Fly();
         Reset();
-        Start();
+        Launch();
         string screen = Do("click LevelsButton");
         Assert.Contains("LevelUnlockedText: 2 / 3", screen);
         Assert.Contains("[image] Level1Image LevelOneStar", screen);
@@ -141,7 +135,7 @@ public class EndLevelTests : MenuTest
         Assert.Same(Assets.Levels[1].hardCoreLevel, GameManager.Instance.levelManager.currentLevel.level);
 
         Reset();
-        Start();
+        Launch();
         screen = Do("click LevelsButton");
         Assert.Contains("[button] Level2HardcoreButton\n", screen);
         Assert.Equal("HardcoreOneStar", Find<Image>("Level1HardcoreButton").sprite.name);
@@ -155,7 +149,7 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void FewerStarsStickAndALaterRunAddsTheMissingOnesWhileTheBestOnlyRises()
     {
-        Start();
+        Launch();
         Do("click PlayButton");
         Fly();
         Assert.Equal(1, Level1.nbStars);
@@ -176,7 +170,7 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void EndGameStarsStickTheHardcoreLifeStarIsFreeAndThreeArePerfect()
     {
-        Start();
+        Launch();
         Do("click LevelsButton", "click Level1Button", "wait 1");
         var run = GameManager.Instance.levelManager.currentLevel;
         run.killedEnemies = 3;
@@ -207,14 +201,14 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void AHardcoreTwinSavesUnderItsOwnKeyAndUnlockingStopsAtTheLastOrAnUnlockedLevel()
     {
-        Start();
+        Launch();
         Level1.Load();
         Engine.Step();
         Level1.hardCoreLevel.bestScore = 7;
         Level1.hardCoreLevel.Save();
         Assert.Equal(7, DataCache.GetJSONObject("SaveLevel_1_hardcore")["bestScore"].AsInt);
         Reset();
-        Start();
+        Launch();
         Level1.Load();
         Engine.Step();
         Assert.Equal(7, Level1.hardCoreLevel.bestScore);
@@ -237,7 +231,7 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void EachStarShowsItsTruncatedPercentageAndOnlyAFullStarAddsItsBonus()
     {
-        Start();
+        Launch();
         Do("click PlayButton", "wait 1");
         var run = GameManager.Instance.levelManager.currentLevel;
         run.collectedCollectibles = 2;
@@ -255,7 +249,7 @@ public class EndLevelTests : MenuTest
     [Fact]
     public void AnimateExpListsEachLevelGained()
     {
-        Start();
+        Launch();
         Do("click ShopButton");
         PlayerXPManager.Instance.earnExp(1000);
         Assert.Equal(new[] { 2, 3, 4 }, Menus.shopXpUi.AnimateExp(1000, 0.2f, false, null, null, null));

@@ -10,7 +10,7 @@ using Xunit;
 /// Tests that play level 1 from the start command (Menu, level selection, the level's button); no
 /// game callback may throw.
 /// </summary>
-public abstract class PlayTest : GameTest, IDisposable
+public abstract class PlayTest : MenuTest, IDisposable
 {
     protected static CurrentLevel Current => GameManager.Instance.levelManager.currentLevel;
 
@@ -21,9 +21,6 @@ public abstract class PlayTest : GameTest, IDisposable
         Do("stick 0 0.4905", "wait 3", "click LevelsButton", "click " + mode, "click Level1Button", "wait 1");
         return Current.currentCopter;
     }
-
-    /// <summary>Runs host commands; returns what they printed, then the screen.</summary>
-    protected static string Do(params string[] commands) => string.Concat(commands.Select(Host.Execute)) + Host.Execute("screen");
 
     protected static int Count(string name) => Engine.Objects.Count(g => g.activeInHierarchy && g.name == name);
 
