@@ -6,13 +6,13 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using CnControls;
+using PeldeLix.Tools.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public static class Host
 {
@@ -104,7 +104,7 @@ public static class Host
         return "";
     }
 
-    /// <summary>Active, not faded out, and not on a page of a scroll view that isn't showing.</summary>
+    /// <summary>Active, not faded out, and (for UI) on the page its scroll views show.</summary>
     public static bool Visible(GameObject g)
     {
         if (g == null || !g.activeInHierarchy)
@@ -112,13 +112,8 @@ public static class Host
         var graphic = g.GetComponent<Graphic>();
         if (graphic != null && graphic.color.a <= 0.01f && g.GetComponent<Button>() == null)
             return false;
-        for (var t = g.transform; t.parent != null; t = t.parent)
-        {
-            var snap = t.parent.GetComponent<HorizontalScrollSnap>();
-            if (snap != null && snap.ChildObjects.Contains(t.gameObject) && Array.IndexOf(snap.ChildObjects, t.gameObject) != snap._currentPage)
-                return false;
-        }
-        return true;
+        var rect = g.transform as RectTransform;
+        return rect == null || ShopTools.IsFullyVisible(rect);
     }
 
     /// <summary>The active scene and the visible UI: texts, images and buttons.</summary>
