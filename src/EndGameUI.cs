@@ -126,7 +126,7 @@ public class EndGameUI: MonoBehaviour
             })
             .Run();
 
-        Advertisement.Show();
+        showInterstitial();
     }
 
     void earnExp(bool isReward = false)
@@ -293,7 +293,7 @@ public class EndGameUI: MonoBehaviour
         bool isHardCore = currentLevel.level.isHardCore;
 
         Extensions.SetTimeScale(1f);
-        Advertisement.Show();
+        showInterstitial();
 
         List<Level> levels = GameManager.Instance.levelManager.levels;
         // The loop does not stop after starting a level. On the last level the index clamps to
@@ -321,7 +321,7 @@ public class EndGameUI: MonoBehaviour
     public void SelectHelico()
     {
         Extensions.SetTimeScale(1f);
-        Advertisement.Show();
+        showInterstitial();
         GameManager.Instance.menusUiManager.GoToShop();
     }
 
@@ -410,7 +410,7 @@ public class EndGameUI: MonoBehaviour
     
     public void GoHome()
     {
-        Advertisement.Show();
+        showInterstitial();
         GameManager.Instance.menusUiManager.GoToMenu();
     }
 

@@ -350,19 +350,19 @@ public class EndRoundArenaUI : MonoBehaviour
     }
     public void GoHome()
     {
-        Advertisement.Show();
+        showInterstitial();
         GameManager.Instance.menusUiManager.GoToMenu();
     }
 
     public void RestartArena()
     {
-        Advertisement.Show();
+        showInterstitial();
         GameManager.Instance.levelManager.StartArena();
     }
 
     public void NextRound()
     {
-        Advertisement.Show();
+        showInterstitial();
         GameManager.Instance.levelManager.ContinueArena();
     }
 

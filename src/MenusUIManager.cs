@@ -107,7 +107,7 @@ public class MenusUIManager : MonoBehaviour {
     }
 
     public void GoToSettings() {
-        Advertisement.Show();
+        GameManager.Instance.adsManager.ShowEndGameDisplay();
         GameManager.Instance.status = GameStatus.Settings;
     }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PeldeLix.Module;
 using PeldeLix.Module.AdsCenter;
+using PeldeLix.Module.Cache;
 using PeldeLix.Module.Notification;
 using PeldeLix.Module.ShopLocal;
 using UnityEngine.Advertisements;
@@ -55,13 +56,24 @@ public class AdsTests : MenuTest
     }
 
     [Fact]
-    public void ScreensShowInterstitialsAndTheEndGameDisplayShowsOne()
+    public void ScreensShowInterstitialsUntilNoAdsIsOwned()
     {
         Open();
         Do("click SettingsButton");
         Assert.Equal(new[] { "video" }, Advertisement.shown);
         Assert.True(EndGameDisplay());
         Assert.Equal(2, Advertisement.shown.Count);
+
+        DataCache.CacheValue(1, AdsManager.noAdsBundle);
+        Advertisement.shown.Clear();
+        Do("click SettingsBackButton", "click SettingsButton", "click SettingsBackButton");
+        GameManager.Instance.levelManager.currentLevel.level = Assets.ArenaLevel;
+        GameManager.Instance.status = GameStatus.EndArena;
+        Engine.Run(4);
+        Do("click ArenaHomeButton", "wait 0.1", "click PlayButton", "wait 1");
+        GameManager.Instance.levelManager.currentLevel.currentCopter.GetComponent<CopterLifeController>().win(true);
+        Assert.Contains("[button] PlayButton", Do("wait 9", "click EndHomeButton"));
+        Assert.Empty(Advertisement.shown);
         Assert.Empty(Engine.Errors);
     }
 

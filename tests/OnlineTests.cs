@@ -108,7 +108,7 @@ public class OnlineTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void RanksCacheOnlyTheFirstPageAndKeepThirtyAfterARestart()
+    public void RanksCacheOnlyTheFirstPageAndKeepThirtyAcrossRestarts()
     {
         for (int i = 0; i < 45; i++)
         {
@@ -121,11 +121,15 @@ public class OnlineTests : GameTest, IDisposable
         Assert.Equal(21, next.position);
         Assert.Equal(980, next.score);
 
-        server.Dispose();
-        Assert.Equal(40, Wait(Ranks.GetGlobalRanks(1)).RankList.Count);
-        Rejection(Ranks.GetGlobalRanks(1, "40"));
         Reset();
-        Assert.Equal(30, Wait(Ranks.GetGlobalRanks(1)).RankList.Count);
+        List<PeldeLixRank> cached = Wait(Ranks.GetGlobalRanks(1)).RankList;
+        Assert.Equal(30, cached.Count);
+        Wait(Ranks.GetGlobalRanks(1, cached[29].pageIndex));
+        server.Dispose();
+        Assert.Equal(45, Wait(Ranks.GetGlobalRanks(1)).RankList.Count);
+        Rejection(Ranks.GetGlobalRanks(1, "45"));
+        Reset();
+        Assert.Equal(Enumerable.Range(971, 30).Reverse(), Wait(Ranks.GetGlobalRanks(1)).RankList.Select(r => r.score));
     }
 
     [Fact]

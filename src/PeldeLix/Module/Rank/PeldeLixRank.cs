@@ -13,7 +13,7 @@ namespace PeldeLix.Module.Rank{
 
 
 		/// <summary>
-		/// Needed for creating instances from cache; json stays null until set.
+		/// Needed for creating instances from cache, which fills them through Init(JSONObject).
 		/// </summary>
 		public PeldeLixRank(){}
 		/// <summary>
@@ -50,15 +50,15 @@ namespace PeldeLix.Module.Rank{
 			this.pageIndex = pageIndex;
 		}
 		/// <summary>
-		/// Does not store the JSON, so ToJSON returns null on an instance filled only through this
-		/// method or the field constructor.
+		/// Fills the rank from its JSON and keeps it, so ToJSON writes it back.
 		/// </summary>
 		public void Init(JSONObject json)
 		{
+			this.json = json;
 			this.Init (json ["user_id"].AsString, json ["username"].AsString, json ["best_score"].AsInt, json ["rank"].AsInt, json ["page_index"].AsString);
 		}
 		/// <summary>
-		/// Returns null unless the instance was built from the JSON constructor.
+		/// Returns null on an instance built from its fields.
 		/// </summary>
 		public JSONObject ToJSON ()
 		{
