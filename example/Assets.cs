@@ -86,9 +86,9 @@ public static partial class Assets
                     ShopCopter("Classic", UnlockType.Default, c => c.defaultItem = true),
                     ShopCopter("Ninja", UnlockType.Rewarded, c => c.rewardedCount = 3),
                     ShopCopter("Shark", UnlockType.Rewarded, c => c.rewardedCount = 2),
-                    ShopCopter("Robo", UnlockType.Achievement, c => c.achievement = Achievement(AchievementType.Once, "Level2", 1)),
-                    ShopCopter("Ghost", UnlockType.Achievement, c => c.achievement = Achievement(AchievementType.Once, "Level3", 1)),
-                    ShopCopter("Tank", UnlockType.Achievement, c => c.achievement = Achievement(AchievementType.Cumulative, "KilledEnemies", 50)),
+                    ShopCopter("Robo", UnlockType.Achievement, c => c.achievement = Achievement("Level2")),
+                    ShopCopter("Ghost", UnlockType.Achievement, c => c.achievement = Achievement("Level3")),
+                    ShopCopter("Tank", UnlockType.Achievement, c => c.achievement = Achievement("Level4")),
                     ShopCopter("Bird", UnlockType.URL, c => c.URL = "https://example.com/follow"),
                     ShopCopter("Gold", UnlockType.Premium, c => c.premiumBundleId = "goldpack"),
                     ShopCopter("GoldPack", UnlockType.PremiumPack, c => c.premiumBundleId = "goldpack"),
@@ -109,16 +109,13 @@ public static partial class Assets
         return copter;
     }
 
-    /// <summary>An achievement: a one-time key, or a stat (category) to reach.</summary>
-    static Achievement Achievement(AchievementType type, string keyOrCategory, int amount)
+    /// <summary>A one-time achievement on a key that the game marks.</summary>
+    static Achievement Achievement(string oneTimeKey)
     {
         var achievement = ScriptableObject.CreateInstance<Achievement>();
-        achievement.type = type;
-        achievement.amount = amount;
-        if (type == AchievementType.Once)
-            achievement.oneTimeAchievementKey = keyOrCategory;
-        else
-            achievement.category = keyOrCategory;
+        achievement.type = AchievementType.Once;
+        achievement.amount = 1;
+        achievement.oneTimeAchievementKey = oneTimeKey;
         return achievement;
     }
 }

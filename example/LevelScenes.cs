@@ -95,7 +95,7 @@ public static partial class Scenes
         ui.timeTextArena = UiTmp("ArenaTime", arena, "");
         ui.diamondsTextArena = UiTmp("ArenaDiamonds", arena, "0");
         ui.endTimeTextArena = UiTmp("ArenaEndTime", arena, "");
-        ui.startRoundTextArena = UiTmp("RoundText", root, "");
+        ui.startRoundTextArena = UiTmp("RoundText", arena, "");
         ui.startRoundTextArena.gameObject.SetActive(false);
 
         ui.copterHitFeedbackRed = Ui<Image>("HitFlashRed", root, false).gameObject;

@@ -49,9 +49,8 @@ public class PlayTests : PlayTest
         Assert.Contains("Classic(Clone) at (-14.0, 1.0)", screen);
         Assert.Contains("EnemiesKilled: 0\n  EnemiesTotal: 3\n  PickupsCollected: 0\n  PickupsTotal: 3", screen);
         Assert.Equal(5, screen.Split('\n').Count(l => l.EndsWith("HeartFull")));
-        Assert.DoesNotContain("RoundText", screen);
         Assert.True(GameObject.Find("LoadingCanvas").activeSelf);
-        Assert.Contains("RoundText: Round 1", Do("wait 0.8"));
+        Assert.DoesNotContain("RoundText", Do("wait 0.8"));
         Assert.Null(GameObject.Find("LoadingCanvas"));
         var music = Camera.main.GetComponent<AudioSource>();
         Assert.True(music.isPlaying && music.clip == SoundManager.Instance.inGameMusic);

@@ -18,7 +18,6 @@ public class ShopTests : MenuTest
     [Fact]
     public void ShopListsEachCopterOnItsPageAndTheArrowsFollowThePage()
     {
-        PlayerStats.incrementStatsValue(10, "KilledEnemies");
         Launch();
         string page = Do("click ShopButton", "wait 0.1");
         Assert.Contains("ShopUnlockedText: 1 / 8", page);
@@ -29,7 +28,6 @@ public class ShopTests : MenuTest
         Assert.DoesNotContain("RoboButton", page);
         page = Do("click ShopNextButton");
         Assert.Contains("[image] RoboLocked Lock\n  [image] RoboProgress Progress 0%", page);
-        Assert.Contains("[image] TankProgress Progress 20%", page);
         Assert.DoesNotContain("NinjaButton", page);
         page = Do("click ShopNextButton");
         Assert.Contains("[image] GoldPackLocked Lock\n  GoldPackPrice: $2.99", page);
@@ -175,32 +173,31 @@ public class ShopTests : MenuTest
         Assert.False(Item("Robo").isUnlocked());
         Achievement.markAchivementKey("Level2");
         Assert.True(Item("Robo").isUnlocked());
-
-        var tank = Item("Tank").achievement;
-        PlayerStats.incrementStatsValue(30, "KilledEnemies");
-        PlayerStats.setStatsValue(60, "KilledEnemies", true);
-        tank.checkUnlock();
         Assert.False(Item("Tank").isUnlocked());
-        PlayerStats.incrementStatsValue(20, "KilledEnemies");
-        tank.checkUnlock();
+        XP.earnExp(750);
         Assert.True(Item("Tank").isUnlocked());
 
-        var best = ScriptableObject.CreateInstance<Achievement>();
-        best.type = AchievementType.Best;
-        best.category = "Collected";
-        best.amount = 40;
-        var copter = ScriptableObject.CreateInstance<ShopCopter>();
-        copter.name = "Best";
-        copter.unlockType = UnlockType.Achievement;
-        copter.achievement = best;
-        copter.Init();
-        PlayerStats.incrementStatsValue(50, "Collected");
-        PlayerStats.setStatsValue(30, "Collected", true);
-        best.checkUnlock();
-        Assert.False(copter.isUnlocked());
+        var copters = new List<ShopCopter>();
+        foreach (var type in new[] { AchievementType.Cumulative, AchievementType.Best })
+        {
+            var achievement = ScriptableObject.CreateInstance<Achievement>();
+            achievement.type = type;
+            achievement.category = "Collected";
+            achievement.amount = 40;
+            var copter = ScriptableObject.CreateInstance<ShopCopter>();
+            copter.name = type.ToString();
+            copter.unlockType = UnlockType.Achievement;
+            copter.achievement = achievement;
+            copter.Init();
+            copters.Add(copter);
+        }
+        PlayerStats.incrementStatsValue(30, "Collected");
         PlayerStats.setStatsValue(45, "Collected", true);
-        best.checkUnlock();
-        Assert.True(copter.isUnlocked());
+        copters.ForEach(c => c.achievement.checkUnlock());
+        Assert.Equal(new[] { false, true }, copters.Select(c => c.isUnlocked()));
+        PlayerStats.incrementStatsValue(20, "Collected");
+        copters[0].achievement.checkUnlock();
+        Assert.True(copters[0].isUnlocked());
     }
 
     [Fact]

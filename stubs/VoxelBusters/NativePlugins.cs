@@ -2,7 +2,7 @@
 // store and local notifications), which no registry serves. The local player signs in; reported
 // scores and achievement progress are kept; showing a leaderboard or the achievements prints it.
 // The cloud store is kept on this machine, is initialised from the app's launch and raises its
-// events. Scheduled local notifications are kept until cancelled.
+// events. Scheduled local notifications are kept until cancelled; scheduling and cancelling print.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -154,9 +154,18 @@ namespace VoxelBusters.NativePlugins
 
         public void RegisterNotificationTypes(NotificationType types) { allowedTypes = types; }
 
-        public void ScheduleLocalNotification(CrossPlatformNotification notification) { scheduled.Add(notification); }
+        public void ScheduleLocalNotification(CrossPlatformNotification notification)
+        {
+            scheduled.Add(notification);
+            Engine.Print("Notification scheduled: " + notification.AndroidProperties?.ContentTitle + ": " + notification.AlertBody + " (fires " + notification.FireDate.ToString("yyyy-MM-dd HH:mm") + ")");
+        }
 
-        public void CancelAllLocalNotifications() { scheduled.Clear(); }
+        public void CancelAllLocalNotifications()
+        {
+            if (scheduled.Count > 0)
+                Engine.Print("Notifications cancelled: " + scheduled.Count);
+            scheduled.Clear();
+        }
     }
 }
 
