@@ -25,14 +25,12 @@ namespace UnityEngine.Advertisements
 
         public static void Initialize(string gameId, bool testMode = false) { isInitialized = true; }
         public static bool IsReady(string placementId = null) => isInitialized;
-        public static void Show() { Show(null, null); }
-
         public static void Show(string placementId, ShowOptions options)
         {
-            if (!isInitialized) { options?.resultCallback?.Invoke(ShowResult.Failed); return; }
-            shown.Add(placementId ?? "video");
-            Engine.Print("Ad shown: " + (placementId ?? "video") + " (" + nextResult + ")");
-            options?.resultCallback?.Invoke(nextResult);
+            if (!isInitialized) { options.resultCallback?.Invoke(ShowResult.Failed); return; }
+            shown.Add(placementId);
+            Engine.Print("Ad shown: " + placementId + " (" + nextResult + ")");
+            options.resultCallback?.Invoke(nextResult);
         }
     }
 }
