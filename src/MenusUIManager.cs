@@ -84,6 +84,8 @@ public class MenusUIManager : MonoBehaviour {
 
         // Update UI
         UpdateUI();
+        MusicImg.sprite = (SoundManager.Instance.musicOn == false ? MusicOff : MusicOn);
+        FXImg.sprite = (SoundManager.Instance.fxOn == false ? FXOff : FXOn);
 
         // Hide No Ads Button if user has it
         if (GameManager.Instance.adsManager.hasNoAds) {

@@ -124,6 +124,13 @@ public class MenuTests : MenuTest
         string screen = Do("click SettingsButton");
         Assert.Contains("[image] MusicIcon MusicOff", screen);
         Assert.Contains("[image] FXIcon FXOff", screen);
+
+        // The menu reloaded after a level shows the same choices.
+        Do("click SettingsBackButton", "wait 0.1", "click PlayButton", "wait 1");
+        GameManager.Instance.levelManager.currentLevel.currentCopter.GetComponent<CopterLifeController>().win(true);
+        screen = Do("wait 9", "click EndHomeButton", "wait 0.1", "click SettingsButton");
+        Assert.Contains("[image] MusicIcon MusicOff", screen);
+        Assert.Contains("[image] FXIcon FXOff", screen);
     }
 
     [Fact]
