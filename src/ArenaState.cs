@@ -35,7 +35,7 @@ public class ArenaState : MonoBehaviour {
         MenusUIManager uiManager = GameManager.Instance.menusUiManager;
         if (uiManager == null) {
             Sequence.Create().AddDelay(0.1f).AddMethod(() => {
-                updateUI(false);
+                updateUI(changeToAnimate);
             }).Run(0);
             return;
         }

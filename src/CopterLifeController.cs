@@ -79,7 +79,8 @@ public class CopterLifeController : MonoBehaviour
 
 	public void win( bool freezeCopter = false )
 	{
-		if (won)
+		// A copter that lost and still drifts into the finish during the delay does not win.
+		if (won || lost)
 			return;
 		StopArenaSpawn();
 		won = true;

@@ -190,9 +190,9 @@ public class EndGameUI: MonoBehaviour
         if(i == 0 && currentLevel.level.isHardCore)
             starTotal = 1;
 
-        // Integer percentage truncated toward zero, e.g. 2 of 3 gives 66. A zero total gives NaN
-        // or infinity from the float division before the cast.
-        int percentage = (int)(((float)starProgress / (float)starTotal) * 100f);
+        // Integer percentage truncated toward zero, e.g. 2 of 3 gives 66. A zero total is all of
+        // none, 100%, as CurrentLevel.EndGame gives its star.
+        int percentage = starTotal == 0 ? 100 : (int)(((float)starProgress / (float)starTotal) * 100f);
 
         // A full star adds its diamond bonus to totalScore right away, before the count-up shown
         // here, so animateTotalScore later counts from the collectibles up to this sum.
@@ -338,9 +338,14 @@ public class EndGameUI: MonoBehaviour
             c.a = newAlpha;
             button.GetComponent<Image>().color = c;
 
-            var d = button.GetComponentInChildren<Image>().color;
-            d.a = newAlpha;
-            button.GetComponentInChildren<Image>().color = d;
+            // The button's own Image comes first; the next is the first one in its children.
+            Image[] images = button.GetComponentsInChildren<Image>();
+            if (images.Length > 1)
+            {
+                var d = images[1].color;
+                d.a = newAlpha;
+                images[1].color = d;
+            }
         }
 
         // After a rewarded view the x2 button has been destroyed, so it must not be touched here.

@@ -245,9 +245,14 @@ public class EndRoundArenaUI : MonoBehaviour
             c.a = newAlpha;
             button.GetComponent<Image>().color = c;
 
-            var d = button.GetComponentInChildren<Image>().color;
-            d.a = newAlpha;
-            button.GetComponentInChildren<Image>().color = d;
+            // The button's own Image comes first; the next is the first one in its children.
+            Image[] images = button.GetComponentsInChildren<Image>();
+            if (images.Length > 1)
+            {
+                var d = images[1].color;
+                d.a = newAlpha;
+                images[1].color = d;
+            }
         }
         
         if (!watchedRewarded)

@@ -70,9 +70,8 @@ public class ExplosionSpawner : MonoBehaviour {
             return;
 
         Vector3 explosionPosition = transform.position;
-        // The float overload is used, so the count can be fractional; the loop runs while i is
-        // below it, so 3 to 10 gives between 3 and 11 pieces.
-        float nb = Random.Range(minNbOfProjectile, maxNbOfProjectile + 1);
+        // The int overload excludes its upper bound, so 3 to 10 gives between 3 and 10 pieces.
+        float nb = Random.Range((int)minNbOfProjectile, (int)maxNbOfProjectile + 1);
         for (int i = 0; i < nb; i++) {
             // The y component is never negative, so debris only scatters sideways and upward.
             Vector3 dir = new Vector3(Random.Range(-1f, 1f), Random.Range(0f, 1f));

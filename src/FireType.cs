@@ -126,8 +126,8 @@ public class FireType : ScriptableObject {
                 } else {
                     float angleAmp = 2 * angleOpening;
                     // Range spreads pellets evenly across the opening: 5 pellets and opening 30
-                    // give offsets -30, -15, 0, 15 and 30. With one pellet this divides by zero.
-                    float step = (float)i / (float)(nb - 1);
+                    // give offsets -30, -15, 0, 15 and 30. A single pellet goes straight along the aim.
+                    float step = nb > 1 ? (float)i / (float)(nb - 1) : 0.5f;
                     nAngle = angle - angleOpening + (step * angleAmp);
                 }
                 shootShotGunBullet((int)nAngle, shooterObject, iShooter, target);
@@ -359,7 +359,7 @@ public class FireType : ScriptableObject {
             // Needs a Rigidbody2D on the shooter; fires opposite to its movement.
             return -shooterObject.GetComponent<Rigidbody2D>().velocity.normalized;
         } else if (direction == Direction.Random) {
-            Vector3 dir = getVectorFromAngle(playerDirection.x > 0, Random.Range(fixedAngle - angleOpening, fixedAngle + angleOpening + 1));
+            Vector3 dir = getVectorFromAngle(playerDirection.x > 0, Random.Range(fixedAngle - angleOpening, fixedAngle + angleOpening));
             return dir.normalized;
         } else if (direction == Direction.Target) {
             // Requires a non-null target; the plain Fire overload passes null.

@@ -175,7 +175,7 @@ public class GameCenterManager : MonoBehaviour
             foreach (Level l in levels)
             {
                 Leaderboard board = NPBinding.GameServices.CreateLeaderboardWithID(LevelLeaderboardNamePrefix + l.number);
-                total.MaxResults = 1;
+                board.MaxResults = 1;
                 OnLeaderboardLoaded(board, true);
             }
         }).Run();

@@ -99,8 +99,9 @@ public class InGameUIManager : MonoBehaviour
             // The arena diamond counter is reset for each scene load.
             diamondsTextArena.text = "0";
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogException(e);
             LoadingCanvas.gameObject.SetActive(false);
         }
     }
@@ -134,6 +135,7 @@ public class InGameUIManager : MonoBehaviour
             if (LoadingAlien == null || LoadingText == null)
             {
                 LoadingCanvas.gameObject.SetActive(false);
+                ActivateStartRoundText();
                 return;
             }
             Color cLoading = LoadingCanvas.color, cAlien = LoadingAlien.color, cText = LoadingText.color;

@@ -94,7 +94,7 @@ public class Level : ScriptableObject{
 		{
 			// A button matches either the normal level or its hardcore twin; only the first match
 			// is refreshed.
-			if(lUI.level == this || lUI.level.hardCoreLevel==this){
+			if(lUI.level == this || lUI.level != null && lUI.level.hardCoreLevel==this){
 				lUI.UpdateUI();
 				return;
 			}

@@ -304,7 +304,7 @@ public class MenusUIManager : MonoBehaviour {
 
     public void WatchRewardedShop() {
         if (SoundManager.Instance != null) {
-            // Sounds are muted while the ad plays; they return only when a reward is granted.
+            // Sounds are muted while the ad plays; they return once it ends, whatever its result.
             SoundManager.Instance.changeSnapshot(SoundManager.Instance.NoSounds);
         }
         // 500 experience is granted and the bar animates by the same 500; the returned unlock list
@@ -319,12 +319,18 @@ public class MenusUIManager : MonoBehaviour {
         };
 
         GameManager.Instance.adsManager.StartRewarded().ThenInMainThread(b => {
-            // A false result or an error grants nothing.
+            // A false result or an error grants nothing, and the sounds come back.
             if (b) {
                 GameManager.Instance.analyticsManager.printRewarded("ShopRewardedBonus");
                 act();
+            } else if (SoundManager.Instance != null) {
+                SoundManager.Instance.changeSnapshot(null);
             }
         }).Catch(err => {
+            Debug.LogException(err);
+            if (SoundManager.Instance != null) {
+                SoundManager.Instance.changeSnapshot(null);
+            }
         });
     }
 

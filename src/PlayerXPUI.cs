@@ -46,7 +46,7 @@ public class PlayerXPUI : MonoBehaviour {
 		levelText.text = currentLevel.ToString();
         nextLevelText.text = (currentLevel + 1).ToString();
         
-        UpdateGift();
+        UpdateGift(currentLevel);
 
         // Integer counts are cast to float so the fill is a fraction; for example 30 of 120 gives
         // 0.25.
@@ -57,11 +57,11 @@ public class PlayerXPUI : MonoBehaviour {
     /// The gift icon shows only if some once-only achievement item is keyed to the next level, for
     /// example "Level6" while at level 5.
     /// </summary>
-    public void UpdateGift() {
+    public void UpdateGift(int level) {
         bool hasItemToShow = false;
         List<ShopItem> shopItems = ShopManager.Instance.shopItems;
         foreach (var shopItem in shopItems) {
-            if (shopItem.unlockType == UnlockType.Achievement && shopItem.achievement.type == AchievementType.Once && shopItem.achievement.oneTimeAchievementKey == "Level" + (currentLevel + 1)) {
+            if (shopItem.unlockType == UnlockType.Achievement && shopItem.achievement.type == AchievementType.Once && shopItem.achievement.oneTimeAchievementKey == "Level" + (level + 1)) {
                 hasItemToShow = true;
             }
         }
@@ -171,7 +171,7 @@ public class PlayerXPUI : MonoBehaviour {
                     }).Run();
                     // Runs after the level labels move up, so the gift icon follows the level now
                     // shown.
-                    UpdateGift();
+                    UpdateGift(level + 1);
                 }
             );
         }

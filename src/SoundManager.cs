@@ -103,10 +103,10 @@ public class SoundManager : MonoBehaviour {
         Sequence.Create()
             .AddDelay(audioSource.clip.length)
             .AddMethod(() => {
+                this.changeSnapshot(null);
                 if (SceneManager.GetActiveScene().name != "Menu")
                     return;
                 this.startHomeMusic();
-                this.changeSnapshot(null);
             })
             .Run();
     }

@@ -47,6 +47,7 @@ public class AdsTests : MenuTest
             Engine.Printed.Clear();
             Assert.Contains("NinjaAds: X3", Do("click ShopRewardedButton", "click NinjaButton", "wait 0.1"));
             Assert.Equal("Haptic: Failure", Engine.Printed.Last());
+            Assert.Equal("AllSounds", Snapshot);
             Assert.Equal(0, PlayerXPManager.Instance.get(PlayerXPValue.Exp));
         }
         Advertisement.nextResult = ShowResult.Finished;

@@ -224,6 +224,9 @@ public class EndLevelTests : MenuTest
         Assets.Levels[2].unlockNextLevel(true);
         Assert.Equal(2, level2.nbStars);
         Assert.Equal(keys, DataCache.getAllKeys());
+        Do("click LevelsButton");
+        var buttons = GameManager.Instance.levelManager.levelsUI;
+        buttons.Insert(0, buttons.Last());
         Level1.unlockNextLevel(true);
         Assert.True(DataCache.GetJSONObject("SaveLevel_2_hardcore")["unlocked"].AsBool);
     }
@@ -234,8 +237,10 @@ public class EndLevelTests : MenuTest
         Launch();
         Do("click PlayButton", "wait 1");
         var run = GameManager.Instance.levelManager.currentLevel;
+        foreach (var enemy in GameObject.Find("Enemies").GetComponentsInChildren<EnemyLife>())
+            enemy.transform.SetParent(null);
+        run.StartLevel(run.level);
         run.collectedCollectibles = 2;
-        run.killedEnemies = 3;
         run.currentCopter.GetComponent<CopterLifeController>().win(true);
         string screen = Do("wait 9");
         Assert.Contains("LifePercentage: 100%", screen);

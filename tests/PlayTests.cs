@@ -54,6 +54,10 @@ public class PlayTests : PlayTest
         Assert.Null(GameObject.Find("LoadingCanvas"));
         var music = Camera.main.GetComponent<AudioSource>();
         Assert.True(music.isPlaying && music.clip == SoundManager.Instance.inGameMusic);
+        SoundManager.Instance.startWinJingle();
+        Assert.Equal("JingleOnly", Snapshot);
+        Engine.Run(3.1f);
+        Assert.Equal("AllSounds", Snapshot);
     }
 
     [Fact]
@@ -94,7 +98,7 @@ public class PlayTests : PlayTest
         Assert.Contains("[image] CooldownFill 78%", Do("wait 0.1"));
         Do("wait 0.1");
         Assert.False(grenade.activeSelf);
-        Assert.Equal(8, Count("UFODebris(Clone)"));
+        Assert.Equal(7, Count("UFODebris(Clone)"));
         Assert.True(Playing("MissileExplosionsAudioSource"));
         Assert.Contains("[image] CooldownFill\n", Do("wait 0.2"));
         Do("fire", "wait 0.1");

@@ -170,9 +170,13 @@ public class WeaponTests : PlayTest
     {
         Arm("HardcoreModeButton");
         Action hit = () => PoolingManager.Instance.Spawn(GameObject.Find("UFO1").GetComponent<EnemyGun>().fire.weaponPrefab, copter.transform.position);
+        copter.GetComponent<CopterLifeController>().explosionPrefab = null;
         hit();
         hit();
+        Engine.Step(2);
+        copter.transform.position = new Vector3(14.5f, 1);
         Engine.Run(5);
+        Assert.False(Current.levelFinished);
         Assert.Equal(1, Shakes);
         Assert.Single(Engine.Printed, p => p.StartsWith("Analytics: EndGame"));
 
