@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Easings;
 using PeldeLix.Libs.JSON;
@@ -203,6 +204,18 @@ public class CoreTests : GameTest
         Assert.Same(first, again);
         Assert.True(again.gameObject.activeSelf);
         Assert.Equal(new Vector3(2, 0, 0), again.transform.position);
+
+        // Preloaded objects wait in the pool of the manager placed in the scene.
+        var placed = new GameObject("ScenePool");
+        placed.SetActive(false);
+        var manager = placed.AddComponent<PoolingManager>();
+        placed.SetActive(true);
+        Assert.Same(manager, PoolingManager.Instance);
+        manager.LoadMultiple(prefab, 2);
+        Engine.Step(3);
+        var preloaded = Engine.Objects.Where(o => o.transform.parent == placed.transform).ToList();
+        Assert.Equal(2, preloaded.Count(o => !o.activeSelf));
+        Assert.Contains(manager.Spawn(prefab).gameObject, preloaded);
     }
 
     [Fact]
@@ -216,5 +229,13 @@ public class CoreTests : GameTest
         PatchingApplier.RegisterPatches(patches, "1.0");
         Assert.Equal(2, ran.Count);
         Assert.Equal("1.2", DataCache.GetString("PATCH_VERSION"));
+
+        // A first launch with no initial version remembers its own, so the next update patches.
+        DataCache.RemoveOne("PATCH_VERSION");
+        PatchingApplier.RegisterPatches(patches);
+        Engine.Version = "1.3";
+        patches.Add("1.3", () => ran.Add("1.3"));
+        PatchingApplier.RegisterPatches(patches);
+        Assert.Equal(new[] { "1.1", "1.2", "1.3" }, ran);
     }
 }

@@ -197,6 +197,8 @@ public class OnlineTests : GameTest, IDisposable
             Reset();
             LocalizedTranslate.Init("/nowhere", "Translation.json");
             Until(() => LocalizedTranslate.GetLocalized("play") == "Jouer (fichier)");
+            // The lookup tried the server again; its answer lands before the next run starts.
+            Thread.Sleep(100);
             Reset();
             LocalizedTranslate.Init(null, "Translation.json");
             Assert.Equal("Jouer (fichier)", LocalizedTranslate.GetLocalized("play"));
@@ -205,6 +207,11 @@ public class OnlineTests : GameTest, IDisposable
         {
             File.Delete(file);
         }
+        Reset();
+        var log = new StringWriter();
+        Engine.Log = log;
+        LocalizedTranslate.Init("/nowhere");
+        Until(() => log.ToString().Contains("Cannot find Translation.json"));
     }
 
     [Fact]
@@ -247,5 +254,10 @@ public class OnlineTests : GameTest, IDisposable
         Assert.Equal(new Vector3(6, 0, 0), GameObject.Find("Block").transform.position);
         Assert.Equal(15, GameObject.FindGameObjectsWithTag("End").Single().transform.position.x);
         Assert.Equal("No Pattern founded.", Rejection(spawner.SpawnFirstLawPattern(50)));
+
+        // Each difficulty is drawn as often as its weight says, and a zero weight never.
+        var weighted = Law(0, 1);
+        weighted.Probabilities.Insert(0, new ProbabiltyDefinition { Difficulty = 3 });
+        Assert.All(Enumerable.Range(0, 20), i => Assert.Equal(1, weighted.GetRandomDifficulty()));
     }
 }

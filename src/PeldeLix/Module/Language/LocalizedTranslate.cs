@@ -29,10 +29,14 @@ namespace PeldeLix.Module.Language
 			routeToBack = route;
 			translates = new Dictionary<string, WordTranslation>();
 			// The remote source is tried first; the bundled file is read only when that request
-			// fails or is rejected.
+			// fails or is rejected, and the remote source is tried again on later lookups.
 			LoadBack(route).Catch((err) =>
 			{
+				backfailed = true;
 				LoadLocalFile(path);
+			}).Catch((err) =>
+			{
+				Debug.LogError(err.Message);
 			});
 		}
 

@@ -32,11 +32,11 @@ namespace PeldeLix.Module.Patching
 		{
 			string actualVersion = Application.version;
 			string savedVersion = GetSavedVersion(initialVersion);
+			// The version is saved before steps run, so a step that throws is not retried on the
+			// next launch, and on a first launch with none saved, so the next update finds it.
+			SaveActualVersion();
 			if (savedVersion == actualVersion)
 				return;
-			// The new version is saved before steps run, so a step that throws is not retried on
-			// the next launch.
-			SaveActualVersion();
 			IEnumerable<string> patchesVersions = GetNeededversionsPatch(patches.Keys.ToArray(), savedVersion);
 			foreach (string versionPatch in patchesVersions)
 			{

@@ -39,16 +39,16 @@ namespace PeldeLix.Module.PatternSpawner
 			int max = 0;
 			foreach (ProbabiltyDefinition pd in Probabilities)
 				max += pd.Weight;
-			// Picks 0..max inclusive, and rand 0 already matches the first entry, so the first
-			// entry gets one extra chance. Example: weights 1 and 1 give the first 2 in 3.
-			int rand = UnityEngine.Random.Range(0, max + 1);
+			// Picks 0..max - 1, so each entry gets as many chances as its weight and a zero weight
+			// none. Example: weights 1 and 1 give each 1 in 2.
+			int rand = UnityEngine.Random.Range(0, max);
 			foreach (ProbabiltyDefinition pd in Probabilities)
 			{
 				rand -= pd.Weight;
-				if (rand <= 0)
+				if (rand < 0)
 					return pd.Difficulty;
 			}
-			// Reached only when Probabilities is empty.
+			// Reached only when Probabilities is empty or every weight is zero.
 			return 0;
 		}
 	}

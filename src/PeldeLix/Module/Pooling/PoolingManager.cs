@@ -36,6 +36,8 @@ namespace PeldeLix.Module.Pooling
 
 		private void Awake()
 		{
+			// The manager placed in the scene, with its prefabs, is the one every caller uses.
+			_instance = this;
 			if(prefabs != null)
 			{
 				for (int i = 0; i < prefabs.Count; i++)
@@ -67,9 +69,8 @@ namespace PeldeLix.Module.Pooling
 		{
 			for (int i = 0; i < number; i++)
 			{
-				// Preloads one object per frame; the plain Spawn keeps them marked spawned until
-				// something despawns them.
-				Spawn<PoolObject>(poolObject, string.Empty, true);
+				// Preloads one object per frame and despawns it at once, so it waits in the queue.
+				Despawn(Spawn<PoolObject>(poolObject, string.Empty, true));
 				yield return new WaitForEndOfFrame();
 			}
 		}
@@ -95,9 +96,9 @@ namespace PeldeLix.Module.Pooling
 			System.Type type = typeof(T);
 			foreach (PoolObject po in prefabs)
 			{
-				// Picks the first prefab whose type is T or a base of it; the prefab list must not
+				// Picks the first prefab whose type is T or derives from it; the prefab list must not
 				// contain null here.
-				if (po.GetType().IsAssignableFrom(type))
+				if (type.IsAssignableFrom(po.GetType()))
 					return Spawn<T>(po as T, position, rotation, parent);
 			}
 			Debug.LogError("This type was not specified in the editor. You should use Spawn<T>(T Object) function.");

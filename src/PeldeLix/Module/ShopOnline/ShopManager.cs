@@ -55,8 +55,8 @@ namespace PeldeLix.Module.ShopOnline
 
 		IEnumerator TestActualVersion()
 		{
-			// Polls every 10 ms until the asset cache or the data cache reports ready.
-			while(!Caching.ready && !DataCache.IsInitiliazed)
+			// Polls every 10 ms until both the asset cache and the data cache report ready.
+			while(!Caching.ready || !DataCache.IsInitiliazed)
 			{
 				yield return new WaitForSeconds(.01f);
 			}
