@@ -35,7 +35,7 @@ public static class Host
         string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0)
             return "";
-        float x, y;
+        float x, y, seconds;
         switch (words[0])
         {
             case "click":
@@ -50,9 +50,9 @@ public static class Host
                 CnInputManager.PressButton("FireCopter");
                 return "";
             case "wait":
-                if (words.Length != 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || x < 0)
+                if (words.Length != 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
                     return "Usage: wait SECONDS\n";
-                Engine.Run(x);
+                Engine.Run(seconds);
                 return "";
             case "screen":
                 return Screen();

@@ -225,7 +225,7 @@ public static partial class Scenes
         ui.perfectSpriteHardcore = Assets.Sprite("HardcorePerfect");
     }
 
-    /// <summary>The shop's experience bar (PlayerXPUI), with the sound its count plays.</summary>
+    /// <summary>An experience bar (PlayerXPUI), with the sound its count plays.</summary>
     static PlayerXPUI MenuXPBar(Transform parent)
     {
         var xp = UiObject("XPBar", parent, true, typeof(AudioSource), typeof(PlayerXPUI)).GetComponent<PlayerXPUI>();
@@ -316,8 +316,6 @@ public static partial class Scenes
         animator.moveDuration = 0.6f;
         return animator;
     }
-
-    /// <summary>A UI object (RectTransform) under parent.</summary>
 }
 
 /// <summary>

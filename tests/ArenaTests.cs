@@ -149,7 +149,6 @@ public class ArenaTests : MenuTest
         GameManager.Instance.levelManager.currentLevel.Collect(3);
         HitUntil(4);
         UntilMenu();
-        var end = Menus.endArenaObjects[0];
         string screen = Do();
         Assert.Contains("ArenaEndRound: Round 1:\n  ArenaEndRoundExp: + 100", screen);
         Assert.Contains("[button] ArenaNextRoundButton (can't be pressed)", screen);

@@ -66,7 +66,7 @@ public class OnlineTests : GameTest, IDisposable
 
     static string Rejection<T>(IPromise<T> promise) => Assert.ThrowsAny<Exception>(() => Wait(promise)).Message;
 
-    static void Play(string player) => PlayerPrefs.SetString("PeldeLixPlayerId", player);
+    static void SetPlayerId(string player) => PlayerPrefs.SetString("PeldeLixPlayerId", player);
 
     [Fact]
     public void RequestPostsTheBodyAndRejectsAnErrorAnswerOrNoAnswer()
@@ -84,9 +84,9 @@ public class OnlineTests : GameTest, IDisposable
     [Fact]
     public void ScoresAreSentWithTheirKeyAndRankedWithThePlayersOwn()
     {
-        Play("a");
+        SetPlayerId("a");
         Wait(Ranks.Send(300, 2));
-        Play("b");
+        SetPlayerId("b");
         Wait(Ranks.Send(100, 2));
         RankResponse global = Wait(Ranks.GetGlobalRanks(2));
         Assert.Equal(new[] { 300, 100 }, global.RankList.Select(r => r.score));
@@ -112,7 +112,7 @@ public class OnlineTests : GameTest, IDisposable
     {
         for (int i = 0; i < 45; i++)
         {
-            Play("p" + i);
+            SetPlayerId("p" + i);
             Wait(Ranks.Send(1000 - i, 1));
         }
         List<PeldeLixRank> first = Wait(Ranks.GetGlobalRanks(1)).RankList;

@@ -15,7 +15,7 @@ using Xunit;
 /// <summary>Game services, cloud save, home-screen shortcuts and local notifications.</summary>
 public class ServicesTests : MenuTest
 {
-    const string Id = "com.peldelix.monstercopter.";
+    const string IdPrefix = "com.peldelix.monstercopter.";
     static GameCenterManager GC => GameManager.Instance.gameCenterManager;
     static GameServices Services => NPBinding.GameServices;
 
@@ -24,23 +24,23 @@ public class ServicesTests : MenuTest
     {
         DataCache.CacheValue(1200, "ArenaBestScoreKey");
         DataCache.CacheValue(4, "ArenaBestRoundKey");
-        Services.achievements[Id + "finishlevel1"] = 100;
+        Services.achievements[IdPrefix + "finishlevel1"] = 100;
         Launch();
-        Assert.Equal(new[] { "totaldiamonds", "level1", "level2", "level3" }, GC.leaderboards.Select(b => b.GlobalIdentifier.Replace(Id, "")));
-        Assert.Equal(Id + "finishlevel1", Assert.Single(GC.achievements).GlobalIdentifier);
+        Assert.Equal(new[] { "totaldiamonds", "level1", "level2", "level3" }, GC.leaderboards.Select(b => b.GlobalIdentifier.Replace(IdPrefix, "")));
+        Assert.Equal(IdPrefix + "finishlevel1", Assert.Single(GC.achievements).GlobalIdentifier);
 
         PlayerXPManager.Instance.earnExp(250);
         GC.SendExpForLevel(700, Assets.Levels[1]);
         GC.MarkLevelFinished(Assets.Levels[1]);
         GC.SendArenaScore();
-        var scores = new Dictionary<string, long> { { Id + "totaldiamonds", 250 }, { Id + "level2", 700 }, { Id + "level-1", 1200 }, { Id + "level-1.rounds", 4 } };
+        var scores = new Dictionary<string, long> { { IdPrefix + "totaldiamonds", 250 }, { IdPrefix + "level2", 700 }, { IdPrefix + "level-1", 1200 }, { IdPrefix + "level-1.rounds", 4 } };
         Assert.Equal(scores, Services.scores);
         // Reaching level 2 unlocked Robo: two copters, the first threshold.
-        Assert.Equal(new[] { "finishlevel1", "coptersunlocked2", "finishlevel2" }, Services.achievements.Keys.Select(k => k.Replace(Id, "")));
+        Assert.Equal(new[] { "finishlevel1", "coptersunlocked2", "finishlevel2" }, Services.achievements.Keys.Select(k => k.Replace(IdPrefix, "")));
 
         Engine.Printed.Clear();
         Do("click LeaderboardsButton", "click AchievementsButton");
-        Assert.Equal(new[] { "Leaderboard " + Id + "totaldiamonds (ALL_TIME): 250", "Achievements: " + Id + "finishlevel1 100%, " + Id + "coptersunlocked2 100%, " + Id + "finishlevel2 100%" }, Engine.Printed);
+        Assert.Equal(new[] { "Leaderboard " + IdPrefix + "totaldiamonds (ALL_TIME): 250", "Achievements: " + IdPrefix + "finishlevel1 100%, " + IdPrefix + "coptersunlocked2 100%, " + IdPrefix + "finishlevel2 100%" }, Engine.Printed);
         Assert.Empty(Engine.Errors);
     }
 
@@ -71,7 +71,7 @@ public class ServicesTests : MenuTest
         GC.coptersUnlockedAchievementsNumbers = new[] { 1, 5, 10 };
         ShopManager.Instance.nbUnlocked = 6;
         GC.UnlockedCopter();
-        Assert.Equal(new[] { "coptersunlocked1", "coptersunlocked5" }, Services.achievements.Keys.Select(k => k.Replace(Id, "")));
+        Assert.Equal(new[] { "coptersunlocked1", "coptersunlocked5" }, Services.achievements.Keys.Select(k => k.Replace(IdPrefix, "")));
     }
 
     [Fact]

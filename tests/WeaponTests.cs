@@ -111,7 +111,7 @@ public class WeaponTests : PlayTest
         foreach (var enemy in Object.FindObjectsOfType<EnemyGun>())
             enemy.enabled = false;
         copter.transform.position = new Vector3(-3.2f, 1); // above the building
-        var v = new Dictionary<string, Vector2[][]>();
+        var velocities = new Dictionary<string, Vector2[][]>();
         foreach (var weapon in Assets.Weapons.OrderBy(w => w.name == "Bomb"))
         {
             gun.fire = weapon;
@@ -119,7 +119,7 @@ public class WeaponTests : PlayTest
             var bodies = Engine.Objects.Where(g => g.activeInHierarchy && g.name == weapon.weaponPrefab.name + "(Clone)").Select(g => g.GetComponent<Rigidbody2D>()).ToList();
             var first = bodies.Select(m => m.velocity).ToArray();
             Do("wait 0.3");
-            v[weapon.name] = new[] { first, bodies.Select(m => m.velocity).ToArray() };
+            velocities[weapon.name] = new[] { first, bodies.Select(m => m.velocity).ToArray() };
         }
         var rules = new Dictionary<string, Func<Vector2[], Vector2[], bool>>
         {
@@ -133,7 +133,7 @@ public class WeaponTests : PlayTest
             ["Homing"] = (a, b) => b[0].magnitude > a[0].magnitude,
             ["Shrapnel"] = (a, b) => a[0] == new Vector2(8, 0),
         };
-        Assert.All(rules, r => Assert.True(r.Value(v[r.Key][0], v[r.Key][1]), r.Key));
+        Assert.All(rules, r => Assert.True(r.Value(velocities[r.Key][0], velocities[r.Key][1]), r.Key));
         Do("wait 0.4");
         Assert.True(Count("BuildingDebris(Clone)") > 2);
         Assert.True(Playing("BuildingsExplosionsAudioSource"));
