@@ -156,7 +156,7 @@ public class FireType : ScriptableObject {
 
     void applyFX(Vector3 playerDirection, GameObject shooterObject, IShooter iShooter, Transform target) {
         if (shootFx != null) {
-            PoolObject fx = PoolingManager.Instance.Spawn<PoolObject>((PoolObject)shootFx, iShooter.GetMissileStartingPosition());
+            PoolObject fx = PoolingManager.Instance.Spawn<PoolObject>(shootFx, iShooter.GetMissileStartingPosition());
             if (destroyFXAfterDelay) {
                 WeaponLifeTime lifetime = fx.gameObject.AddComponent<WeaponLifeTime>();
                 lifetime.lifeTime = FXLifeTime;

@@ -83,7 +83,7 @@ public class LevelManager : MonoBehaviour{
 			GameManager.Instance.status = GameStatus.InGame;
 			// The loaded scene must contain an object named "Spawn".
 			Vector3 position = GameObject.Find("Spawn").transform.position;
-			currentLevel.currentCopter = Instantiate(GameManager.Instance.shopManager.playersItem.prefab, position, Quaternion.identity) as GameObject;
+			currentLevel.currentCopter = Instantiate(GameManager.Instance.shopManager.playersItem.prefab, position, Quaternion.identity);
 			foreach (Transform child in currentLevel.currentCopter.transform)
 			{
 				if(child.name=="HelicoSprite"){

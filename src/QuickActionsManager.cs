@@ -51,8 +51,8 @@ public class QuickActionsManager : MonoBehaviour
         // found.
         UpdatePlayNowAction(lastUnlocked != null ? lastUnlocked.number : 1);
 
-        Level lastArenaUnlocked = GameManager.Instance.levelManager.getLastUnlockedLevel(true);
-        UpdatePlayNowHardcoreAction(lastArenaUnlocked != null ? lastArenaUnlocked.number : 1);
+        Level lastHardcoreUnlocked = GameManager.Instance.levelManager.getLastUnlockedLevel(true);
+        UpdatePlayNowHardcoreAction(lastHardcoreUnlocked != null ? lastHardcoreUnlocked.number : 1);
 
         // Each Update call already pushes the list, so the shortcuts are pushed three times here.
         QuickActionsPlugin.SetDynamicShortcuts(shortcuts.ToList());

@@ -51,14 +51,14 @@ namespace PeldeLix.Module.Patching
 		/// Returns registered versions strictly greater than the given one. Example: saved "1.2",
 		/// keys "1.1", "1.3", "2.0" run "1.3" then "2.0".
 		/// </summary>
-		private static IEnumerable<string> GetNeededversionsPatch(string[] registeredVersions, string actualVersion)
+		private static IEnumerable<string> GetNeededversionsPatch(string[] registeredVersions, string savedVersion)
 		{
 			List<string> list = registeredVersions.ToList();
 
 			list.Sort(CompareVersionString);
 			foreach (string v in list)
 			{
-				var n = CompareVersionString(v, actualVersion);
+				var n = CompareVersionString(v, savedVersion);
 				if (n > 0)
 					yield return v;
 			}

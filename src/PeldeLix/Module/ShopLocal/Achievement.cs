@@ -44,7 +44,7 @@ namespace PeldeLix.Module.ShopLocal {
 			// OnValidate keeps amount at least 1, so the division is defined. Example: progress 30
 			// of amount 120 gives 0.25. A progress argument of -1 means "read the current
 			// progress".
-			return Mathf.Clamp((float) val / amount, 0f, 1f);
+			return Mathf.Clamp(val / amount, 0f, 1f);
 		}
 
 		public void checkUnlock() {
